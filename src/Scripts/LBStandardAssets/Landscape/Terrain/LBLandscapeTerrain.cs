@@ -4,18 +4,8 @@ using System.Collections.Generic;
 /// <summary>
 /// Terrain data class that allows terrains to be generated.
 /// </summary>
-public class LBLandscapeTerrain
+public partial class LBLandscapeTerrain
 {
-	private static float xPos = 0;
-	private static float yPos = 0;
-	private static Vector2 coords = new Vector2();
-	private static float detailFactor = 0;
-	private static float height = 0;
-	private static float angle = 0;
-	private static bool createTree;
-
-	private static List<LBTerrainTreeInstance> lbTerrainTreeInstanceList = null;
-
 	/// <summary>
 	/// Populates the terrain with trees.
 	/// </summary>
