@@ -2647,7 +2647,7 @@ public class LBIntegration : MonoBehaviour {
                                                         normal2 = Bumps[tt];
                                                     }
                                                     Texture2D interleavedNormalMaps = (Texture2D)reliefTerrainGlobalSettingsHolder.InvokeMember("CombineNormals",
-                                                                                       BindingFlags.InvokeMethod | BindingFlags.NonPublic | BindingFlags.Public,
+                                                                                       BindingFlags.InvokeMethod | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance,
                                                                                        null,
                                                                                        globalTextureSettings,
                                                                                        new object[] { normal1, normal2 });
@@ -2673,7 +2673,7 @@ public class LBIntegration : MonoBehaviour {
                                             {
                                                 Texture2D normal1 = LBTextureOperations.CreateTexture(Bumps[tt].width, Bumps[tt].height, new Color(flatPixValue, flatPixValue, flatPixValue, flatPixValue));
                                                 Texture2D interleavedNormalMaps = (Texture2D)reliefTerrainGlobalSettingsHolder.InvokeMember("CombineNormals",
-                                                                                   BindingFlags.InvokeMethod | BindingFlags.NonPublic | BindingFlags.Public,
+                                                                                   BindingFlags.InvokeMethod | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance,
                                                                                    null,
                                                                                    globalTextureSettings,
                                                                                    new object[] { Bumps[tt], normal1 });

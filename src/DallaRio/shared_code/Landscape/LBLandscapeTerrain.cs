@@ -546,12 +546,12 @@ public partial class LBLandscapeTerrain {
 			switch(l1TerrainEdge.ToUpper()) {
 			case "LEFT":
 				l2TerrainLeft = landscape2.GetTerrainNeighbour(l2Terrain,"LEFT");
-				l2TerrainRight = null;
+				l2TerrainRight = l1Terrain;
 				l2TerrainTop = landscape2.GetTerrainNeighbour(l2Terrain,"TOP");
 				l2TerrainBottom = landscape2.GetTerrainNeighbour(l2Terrain,"BOTTOM");
 				break;
 			case "RIGHT":
-				l2TerrainLeft = null;
+				l2TerrainLeft = l1Terrain;
 				l2TerrainRight = landscape2.GetTerrainNeighbour(l2Terrain,"RIGHT");
 				l2TerrainTop = landscape2.GetTerrainNeighbour(l2Terrain,"TOP");
 				l2TerrainBottom = landscape2.GetTerrainNeighbour(l2Terrain,"BOTTOM");				
@@ -560,12 +560,12 @@ public partial class LBLandscapeTerrain {
 				l2TerrainLeft = landscape2.GetTerrainNeighbour(l2Terrain,"LEFT");
 				l2TerrainRight = landscape2.GetTerrainNeighbour(l2Terrain,"RIGHT");
 				l2TerrainTop = landscape2.GetTerrainNeighbour(l2Terrain,"TOP");
-				l2TerrainBottom = null;				
+				l2TerrainBottom = l1Terrain;				
 				break;
 			case "BOTTOM":
 				l2TerrainLeft = landscape2.GetTerrainNeighbour(l2Terrain,"LEFT");
 				l2TerrainRight = landscape2.GetTerrainNeighbour(l2Terrain,"RIGHT");
-				l2TerrainTop = null;
+				l2TerrainTop = l1Terrain;
 				l2TerrainBottom = landscape2.GetTerrainNeighbour(l2Terrain,"BOTTOM");
 				break;
 			default:

@@ -420,7 +420,7 @@ public partial class LBLandscapeTerrain
     }
 
     private static float SignedPow(float num, float pow) { 
-        float pownum = Mathf.Pow(num,pow);
+        float pownum = Mathf.Pow(Mathf.Abs(num),pow);
         if(Mathf.Sign(pownum) != Mathf.Sign(num)){
             pownum *= -1;
         }

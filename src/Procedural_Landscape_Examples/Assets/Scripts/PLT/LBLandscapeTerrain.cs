@@ -562,7 +562,7 @@ public partial class LBLandscapeTerrain
 
                             if (isCheckHeight)
                             {
-                                float relativeTerrainHeight = tData.GetInterpolatedHeight(normalizedX, normalizedZ) * tData.heightmapHeight;
+                                float relativeTerrainHeight = tData.GetInterpolatedHeight(normalizedX, normalizedZ);
                                 if (relativeTerrainHeight < locationWorldPos.y - heightTolerance || relativeTerrainHeight > locationWorldPos.y + heightTolerance)
                                 {
                                     // invalid height - abort this check
@@ -667,7 +667,7 @@ public partial class LBLandscapeTerrain
 
                             if (isCheckHeight)
                             {
-                                float relativeTerrainHeight = tData.GetInterpolatedHeight(normalizedX, normalizedZ) * tData.heightmapHeight;
+                                float relativeTerrainHeight = tData.GetInterpolatedHeight(normalizedX, normalizedZ);
                                 if (relativeTerrainHeight < locationWorldPos.y - heightTolerance || relativeTerrainHeight > locationWorldPos.y + heightTolerance)
                                 {
                                     // invalid height - abort this check

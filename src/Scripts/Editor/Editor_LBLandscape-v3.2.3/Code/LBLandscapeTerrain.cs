@@ -415,7 +415,7 @@ public partial class LBLandscapeTerrain
                                             {
                                                 nr = r;
                                                 nc = heightmapResolution - 1;
-                                                SetHeight(landscape, coords, nr, nc, newHeight, false);
+                                                SetHeight(landscape, coords, nc, nr, newHeight, false);
                                                 edgesToFix += "LEFT ";
                                             }
 
@@ -423,13 +423,13 @@ public partial class LBLandscapeTerrain
                                             {
                                                 nr = 0;
                                                 nc = c;
-                                                SetHeight(landscape, coords, nr, nc, newHeight, false);
+                                                SetHeight(landscape, coords, nc, nr, newHeight, false);
                                             }
                                             else if (r == 0)
                                             {
                                                 nr = heightmapResolution - 1;
                                                 nc = c;
-                                                SetHeight(landscape, coords, nr, nc, newHeight, false);
+                                                SetHeight(landscape, coords, nc, nr, newHeight, false);
                                                 edgesToFix += "BOTTOM ";
                                             }
                                         }

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// The camera that flies over the landscape
+/// </summary>
+public class LBCameraAnimator : MonoBehaviour
+{
+}

@@ -1,0 +1,26 @@
+// Stand-in for Unity's engine API (UnityEngine.Color32): only the members Landscape Builder calls, doing the real work.
+namespace UnityEngine
+{
+    /// <summary>
+    /// An RGBA colour with byte components, 0..255.
+    /// </summary>
+    public struct Color32
+    {
+        public byte r;
+        public byte g;
+        public byte b;
+        public byte a;
+
+        public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
+
+        /// <summary>Each component clamped to 0..1 and rounded to a byte.</summary>
+        public static implicit operator Color32(Color c)
+        {
+            return new Color32(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a));
+        }
+
+        public static implicit operator Color(Color32 c) { return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f); }
+
+        private static byte ToByte(float f) { return (byte)Mathf.RoundToInt(Mathf.Clamp01(f) * 255f); }
+    }
+}
