@@ -2699,6 +2699,7 @@ public class LBIntegration : MonoBehaviour {
                                         int terrainHeightmapSize = 100000;
                                         for (int p = 0; p < textureCount; p++)
                                         {
+                                            Heights[p] = terrainTextures2Apply[p].heightMap;
                                             if (Heights[p] != null)
                                             {
                                                 if (Heights[p].width < terrainHeightmapSize)
@@ -3500,6 +3501,7 @@ public class LBIntegration : MonoBehaviour {
             if (uvChannelList.Count == texUVs.Length)
             {
                 mesh.SetUVs(3, uvChannelList);
+                mesh.colors = meshColours;
             }
 
         }

@@ -372,8 +372,8 @@ public partial class LBLandscapeTerrain
                                             nc = c + (j - dv);
                                             if (nr < 0 || nr > heightmapResolution - 1 || nc < 0 || nc > heightmapResolution - 1)
                                             {
-                                                heightPosition.x = xPos + (i - dv) * t;
-                                                heightPosition.y = yPos + (j - dv) * t;
+                                                heightPosition.x = xPos + (j - dv) * t;
+                                                heightPosition.y = yPos + (i - dv) * t;
                                                 hf = GetHeight(landscape, heightPosition, true);
                                                 
                                                 if (hf > 0)

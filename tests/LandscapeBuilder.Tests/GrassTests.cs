@@ -1,0 +1,180 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// PopulateTerrainWithGrass on a one-terrain landscape of 100 x 100 m, 100 m high (1024 x 1024 detail cells)
+/// </summary>
+public class GrassTests
+{
+    private LBLandscape landscape;
+    private Terrain terrain;
+    private TerrainData tData;
+
+    public GrassTests()
+    {
+        landscape = TestScene.CreateLandscape("Landscape", new Vector3(-50f, 0f, 200f), 1);
+        terrain = landscape.GetComponentInChildren<Terrain>();
+        tData = terrain.terrainData;
+    }
+
+    /// <summary>
+    /// Sets the heights (0..1) from their position x (0..1) along the terrain's X axis
+    /// </summary>
+    private void SetHeights(Func<float, float> heightAtX)
+    {
+        float[,] heights = new float[33, 33];
+        for (int z = 0; z < 33; z++) { for (int x = 0; x < 33; x++) { heights[z, x] = heightAtX(x / 32f); } }
+        tData.SetHeights(0, 0, heights);
+    }
+
+    private static LBTerrainGrass NewGrass(LBTerrainGrass.GrassPlacingMode grassPlacingMode)
+    {
+        return new LBTerrainGrass { texture = new Texture2D(4, 4), grassPlacingMode = grassPlacingMode, useNoise = false };
+    }
+
+    private int[,] Populate(params LBTerrainGrass[] grasses)
+    {
+        LBLandscapeTerrain.PopulateTerrainWithGrass(tData, new List<LBTerrainGrass>(grasses), terrain.transform.position, landscape.size, landscape.transform.position);
+        return tData.GetDetailLayer(0, 0, tData.detailWidth, tData.detailHeight, 0);
+    }
+
+    /// <summary>
+    /// Is there grass in the cells [z, x] whose fractions of the terrain lie within the ranges?
+    /// </summary>
+    private static bool HasGrass(int[,] layer, float xMin, float xMax, float zMin = 0f, float zMax = 1f)
+    {
+        for (int z = (int)(zMin * 1023); z <= (int)(zMax * 1023); z++)
+        {
+            for (int x = (int)(xMin * 1023); x <= (int)(xMax * 1023); x++) { if (layer[z, x] > 0) { return true; } }
+        }
+        return false;
+    }
+
+    [Fact]
+    public void PopulateTerrainWithGrass_ConstantInfluence_GivesDensitiesFromZeroToTheDensityScaledByArea()
+    {
+        LBTerrainGrass grass = NewGrass(LBTerrainGrass.GrassPlacingMode.ConstantInfluence);
+
+        int[,] layer = Populate(grass);
+
+        Assert.Same(grass.texture, tData.detailPrototypes[0].prototypeTexture);
+        Assert.Equal(1024, tData.detailWidth);
+        long total = 0;
+        int max = 0;
+        foreach (int density in layer) { Assert.InRange(density, 0, 4); total += density; max = Math.Max(max, density); }
+        Assert.Equal(4, max);
+        Assert.InRange(total / (1024.0 * 1024.0), 1.95, 2.05);
+        // a terrain of 2 x 2 km: four times the density
+        tData.size = new Vector3(2000f, 100f, 2000f);
+        max = 0;
+        foreach (int density in Populate(grass)) { Assert.InRange(density, 0, 16); max = Math.Max(max, density); }
+        Assert.Equal(16, max);
+    }
+
+    [Theory]
+    [InlineData(LBTerrainGrass.GrassPlacingMode.Height, 0f, 0.12f, 0f, 90f, true, true, false)]
+    [InlineData(LBTerrainGrass.GrassPlacingMode.Inclination, 0f, 1f, 40f, 90f, true, false, true)]
+    [InlineData(LBTerrainGrass.GrassPlacingMode.HeightAndInclination, 0f, 0.12f, 40f, 90f, true, false, false)]
+    [InlineData(LBTerrainGrass.GrassPlacingMode.Map, 0f, 1f, 0f, 90f, true, true, false)]
+    [InlineData(LBTerrainGrass.GrassPlacingMode.Map, 0f, 1f, 0f, 90f, false, false, false)]
+    [InlineData(LBTerrainGrass.GrassPlacingMode.HeightInclinationMap, 0f, 1f, 40f, 90f, true, false, false)]
+    [InlineData(LBTerrainGrass.GrassPlacingMode.HeightInclinationMap, 0f, 1f, 0f, 30f, true, true, false)]
+    public void PopulateTerrainWithGrass_PlacingModes_GrowTheGrassOnTheGentleOrTheSteepSlope(LBTerrainGrass.GrassPlacingMode mode, float minHeight, float maxHeight, float minInclination, float maxInclination, bool mapMatches, bool onGentle, bool onSteep)
+    {
+        // X 0..0.5 rises 10 m over 50 m (11.3 degrees), X 0.5..1 rises 80 m over 50 m (58 degrees); the map is red where X < 0.5
+        SetHeights(x => x <= 0.5f ? 0.2f * x : 0.1f + 1.6f * (x - 0.5f));
+        LBTerrainGrass grass = NewGrass(mode);
+        grass.minPopulatedHeight = minHeight; grass.maxPopulatedHeight = maxHeight; grass.minInclination = minInclination; grass.maxInclination = maxInclination;
+        grass.map = new Texture2D(8, 8);
+        for (int y = 0; y < 8; y++) { for (int x = 0; x < 4; x++) { grass.map.SetPixel(x, y, new Color(1f, 0f, 0f, 1f)); } }
+        grass.mapColour = mapMatches ? new Color(1f, 0f, 0f, 1f) : new Color(0f, 1f, 0f, 1f);
+
+        int[,] layer = Populate(grass);
+
+        Assert.Equal(onGentle, HasGrass(layer, 0f, 0.45f));
+        Assert.Equal(onGentle, HasGrass(layer, 0f, 0.45f, 0f, 0.5f) && HasGrass(layer, 0f, 0.45f, 0.5f, 1f));
+        Assert.Equal(onSteep, HasGrass(layer, 0.55f, 1f));
+    }
+
+    [Theory]
+    [InlineData(LBTerrainGrass.GrassPatchFadingMode.SmoothPatchFade, 2)]
+    [InlineData(LBTerrainGrass.GrassPatchFadingMode.InstantPatchFade, 4)]
+    public void PopulateTerrainWithGrass_PatchFading_ThinsTheGrassAtTheEdgeOfItsRangeOrNot(LBTerrainGrass.GrassPatchFadingMode fadingMode, int maxAtEdge)
+    {
+        // heights 0..1 along X; the grass grows to half the height and fades in the last 10% of its range
+        SetHeights(x => x);
+        LBTerrainGrass grass = NewGrass(LBTerrainGrass.GrassPlacingMode.Height);
+        grass.maxPopulatedHeight = 0.5f;
+        grass.grassPatchFadingMode = fadingMode;
+
+        int[,] layer = Populate(grass);
+
+        // at heights 0.476..0.498 the range curve is below 0.5
+        int max = 0;
+        for (int z = 0; z < 1024; z++) { for (int x = 487; x <= 509; x++) { max = Math.Max(max, layer[z, x]); } }
+        Assert.Equal(maxAtEdge, max);
+        Assert.True(HasGrass(layer, 0.1f, 0.4f));
+        Assert.False(HasGrass(layer, 0.51f, 1f));
+    }
+
+    [Fact]
+    public void PopulateTerrainWithGrass_Noise_OnlyRemovesGrassBelowThePlacementCutoff()
+    {
+        LBTerrainGrass grass = NewGrass(LBTerrainGrass.GrassPlacingMode.ConstantInfluence);
+        int[,] withoutNoise = Populate(grass);
+        grass.useNoise = true;
+        grass.noiseTileSize = 20f;
+
+        int[,] withNoise = Populate(grass);
+
+        long totalWithout = 0, totalWith = 0;
+        for (int z = 0; z < 1024; z++)
+        {
+            for (int x = 0; x < 1024; x++)
+            {
+                Assert.True(withNoise[z, x] == withoutNoise[z, x] || withNoise[z, x] == 0);
+                totalWithout += withoutNoise[z, x]; totalWith += withNoise[z, x];
+            }
+        }
+        Assert.InRange(totalWith, 1, totalWithout * 9 / 10);
+    }
+
+    [Theory]
+    [InlineData(LBFilter.FilterType.Texture, LBFilter.FilterMode.AND, true, false)]
+    [InlineData(LBFilter.FilterType.Texture, LBFilter.FilterMode.NOT, false, true)]
+    [InlineData(LBFilter.FilterType.Area, LBFilter.FilterMode.AND, true, false)]
+    [InlineData(LBFilter.FilterType.Area, LBFilter.FilterMode.NOT, false, true)]
+    public void PopulateTerrainWithGrass_TextureAndAreaFilters_KeepTheGrassOnOrOffTheLowerHalf(LBFilter.FilterType filterType, LBFilter.FilterMode filterMode, bool onLower, bool onUpper)
+    {
+        // a ramp (up to 0.98: the top of a range weighs 0) textured Low below half the terrain height; the area is the lower half
+        SetHeights(x => 0.98f * x);
+        tData.alphamapResolution = 33;
+        LBTerrainTexture low = new LBTerrainTexture { texture = new Texture2D(4, 4), maxHeight = 0.5f };
+        LBTerrainTexture high = new LBTerrainTexture { texture = new Texture2D(4, 4), minHeight = 0.5f };
+        LBLandscapeTerrain.TextureTerrain(tData, new List<LBTerrainTexture> { low, high }, terrain.transform.position, landscape.size, landscape.transform.position);
+        LBTerrainGrass grass = NewGrass(LBTerrainGrass.GrassPlacingMode.ConstantInfluence);
+        grass.filterList.Add(new LBFilter { filterType = filterType, filterMode = filterMode, terrainTexture = low, areaRect = new Rect(0f, 0f, 50f, 100f) });
+
+        int[,] layer = Populate(grass);
+
+        Assert.Equal(onLower, HasGrass(layer, 0f, 0.45f));
+        Assert.Equal(onUpper, HasGrass(layer, 0.55f, 1f));
+    }
+
+    [Fact]
+    public void PopulateTerrainWithGrass_DisabledGrassAndMapGrassWithoutAMap_AreLeftOut()
+    {
+        LBTerrainGrass disabled = NewGrass(LBTerrainGrass.GrassPlacingMode.ConstantInfluence);
+        disabled.isDisabled = true;
+        LBTerrainGrass mapless = NewGrass(LBTerrainGrass.GrassPlacingMode.Map);
+        LBTerrainGrass grass = NewGrass(LBTerrainGrass.GrassPlacingMode.ConstantInfluence);
+
+        Populate(disabled, mapless, grass);
+
+        Assert.Single(tData.detailPrototypes);
+        Assert.Same(grass.texture, tData.detailPrototypes[0].prototypeTexture);
+        Assert.Null(LBLandscapeTerrain.PopulateTerrainWithGrass(null, new List<LBTerrainGrass> { grass }, Vector3.zero, landscape.size, Vector3.zero));
+    }
+}
