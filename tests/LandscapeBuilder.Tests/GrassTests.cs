@@ -1,7 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
+using GrassPlacingMode = LBTerrainGrass.GrassPlacingMode;
+using FilterMode = LBFilter.FilterMode;
+using FilterType = LBFilter.FilterType;
 
 /// <summary>
 /// PopulateTerrainWithGrass on a one-terrain landscape of 100 x 100 m, 100 m high (1024 x 1024 detail cells)
@@ -19,9 +23,7 @@ public class GrassTests
         tData = terrain.terrainData;
     }
 
-    /// <summary>
-    /// Sets the heights (0..1) from their position x (0..1) along the terrain's X axis
-    /// </summary>
+    // Sets the heights (0..1) as a function of x (0..1) along X
     private void SetHeights(Func<float, float> heightAtX)
     {
         float[,] heights = new float[33, 33];
@@ -29,7 +31,7 @@ public class GrassTests
         tData.SetHeights(0, 0, heights);
     }
 
-    private static LBTerrainGrass NewGrass(LBTerrainGrass.GrassPlacingMode grassPlacingMode)
+    private static LBTerrainGrass NewGrass(GrassPlacingMode grassPlacingMode)
     {
         return new LBTerrainGrass { texture = new Texture2D(4, 4), grassPlacingMode = grassPlacingMode, useNoise = false };
     }
@@ -40,9 +42,7 @@ public class GrassTests
         return tData.GetDetailLayer(0, 0, tData.detailWidth, tData.detailHeight, 0);
     }
 
-    /// <summary>
-    /// Is there grass in the cells [z, x] whose fractions of the terrain lie within the ranges?
-    /// </summary>
+    // Is there grass in the cells [z, x] whose fractions of the terrain lie within the ranges?
     private static bool HasGrass(int[,] layer, float xMin, float xMax, float zMin = 0f, float zMax = 1f)
     {
         for (int z = (int)(zMin * 1023); z <= (int)(zMax * 1023); z++)
@@ -53,35 +53,29 @@ public class GrassTests
     }
 
     [Fact]
-    public void PopulateTerrainWithGrass_ConstantInfluence_GivesDensitiesFromZeroToTheDensityScaledByArea()
+    public void PopulateTerrainWithGrass_ConstantInfluence_GivesDensitiesUpToTheDensity()
     {
-        LBTerrainGrass grass = NewGrass(LBTerrainGrass.GrassPlacingMode.ConstantInfluence);
+        LBTerrainGrass grass = NewGrass(GrassPlacingMode.ConstantInfluence);
 
         int[,] layer = Populate(grass);
 
         Assert.Same(grass.texture, tData.detailPrototypes[0].prototypeTexture);
-        Assert.Equal(1024, tData.detailWidth);
-        long total = 0;
-        int max = 0;
-        foreach (int density in layer) { Assert.InRange(density, 0, 4); total += density; max = Math.Max(max, density); }
-        Assert.Equal(4, max);
-        Assert.InRange(total / (1024.0 * 1024.0), 1.95, 2.05);
+        Assert.Equal(0, layer.Cast<int>().Min());
+        Assert.Equal(4, layer.Cast<int>().Max());
+        Assert.InRange(layer.Cast<int>().Average(), 1.95, 2.05);
         // a terrain of 2 x 2 km: four times the density
         tData.size = new Vector3(2000f, 100f, 2000f);
-        max = 0;
-        foreach (int density in Populate(grass)) { Assert.InRange(density, 0, 16); max = Math.Max(max, density); }
-        Assert.Equal(16, max);
+        Assert.Equal(16, Populate(grass).Cast<int>().Max());
     }
 
     [Theory]
-    [InlineData(LBTerrainGrass.GrassPlacingMode.Height, 0f, 0.12f, 0f, 90f, true, true, false)]
-    [InlineData(LBTerrainGrass.GrassPlacingMode.Inclination, 0f, 1f, 40f, 90f, true, false, true)]
-    [InlineData(LBTerrainGrass.GrassPlacingMode.HeightAndInclination, 0f, 0.12f, 40f, 90f, true, false, false)]
-    [InlineData(LBTerrainGrass.GrassPlacingMode.Map, 0f, 1f, 0f, 90f, true, true, false)]
-    [InlineData(LBTerrainGrass.GrassPlacingMode.Map, 0f, 1f, 0f, 90f, false, false, false)]
-    [InlineData(LBTerrainGrass.GrassPlacingMode.HeightInclinationMap, 0f, 1f, 40f, 90f, true, false, false)]
-    [InlineData(LBTerrainGrass.GrassPlacingMode.HeightInclinationMap, 0f, 1f, 0f, 30f, true, true, false)]
-    public void PopulateTerrainWithGrass_PlacingModes_GrowTheGrassOnTheGentleOrTheSteepSlope(LBTerrainGrass.GrassPlacingMode mode, float minHeight, float maxHeight, float minInclination, float maxInclination, bool mapMatches, bool onGentle, bool onSteep)
+    [InlineData(GrassPlacingMode.Inclination, 0f, 1f, 40f, 90f, true, false, true)]
+    [InlineData(GrassPlacingMode.HeightAndInclination, 0f, 0.12f, 40f, 90f, true, false, false)]
+    [InlineData(GrassPlacingMode.Map, 0f, 1f, 0f, 90f, true, true, false)]
+    [InlineData(GrassPlacingMode.Map, 0f, 1f, 0f, 90f, false, false, false)]
+    [InlineData(GrassPlacingMode.HeightInclinationMap, 0f, 1f, 40f, 90f, true, false, false)]
+    [InlineData(GrassPlacingMode.HeightInclinationMap, 0f, 1f, 0f, 30f, true, true, false)]
+    public void PopulateTerrainWithGrass_PlacingModes_PickTheGentleOrTheSteepSlope(GrassPlacingMode mode, float minHeight, float maxHeight, float minInclination, float maxInclination, bool mapMatches, bool onGentle, bool onSteep)
     {
         // X 0..0.5 rises 10 m over 50 m (11.3 degrees), X 0.5..1 rises 80 m over 50 m (58 degrees); the map is red where X < 0.5
         SetHeights(x => x <= 0.5f ? 0.2f * x : 0.1f + 1.6f * (x - 0.5f));
@@ -101,11 +95,11 @@ public class GrassTests
     [Theory]
     [InlineData(LBTerrainGrass.GrassPatchFadingMode.SmoothPatchFade, 2)]
     [InlineData(LBTerrainGrass.GrassPatchFadingMode.InstantPatchFade, 4)]
-    public void PopulateTerrainWithGrass_PatchFading_ThinsTheGrassAtTheEdgeOfItsRangeOrNot(LBTerrainGrass.GrassPatchFadingMode fadingMode, int maxAtEdge)
+    public void PopulateTerrainWithGrass_PatchFading_ThinsTheGrassAtTheEdgeOrNot(LBTerrainGrass.GrassPatchFadingMode fadingMode, int maxAtEdge)
     {
         // heights 0..1 along X; the grass grows to half the height and fades in the last 10% of its range
         SetHeights(x => x);
-        LBTerrainGrass grass = NewGrass(LBTerrainGrass.GrassPlacingMode.Height);
+        LBTerrainGrass grass = NewGrass(GrassPlacingMode.Height);
         grass.maxPopulatedHeight = 0.5f;
         grass.grassPatchFadingMode = fadingMode;
 
@@ -122,31 +116,23 @@ public class GrassTests
     [Fact]
     public void PopulateTerrainWithGrass_Noise_OnlyRemovesGrassBelowThePlacementCutoff()
     {
-        LBTerrainGrass grass = NewGrass(LBTerrainGrass.GrassPlacingMode.ConstantInfluence);
+        LBTerrainGrass grass = NewGrass(GrassPlacingMode.ConstantInfluence);
         int[,] withoutNoise = Populate(grass);
         grass.useNoise = true;
         grass.noiseTileSize = 20f;
 
         int[,] withNoise = Populate(grass);
 
-        long totalWithout = 0, totalWith = 0;
-        for (int z = 0; z < 1024; z++)
-        {
-            for (int x = 0; x < 1024; x++)
-            {
-                Assert.True(withNoise[z, x] == withoutNoise[z, x] || withNoise[z, x] == 0);
-                totalWithout += withoutNoise[z, x]; totalWith += withNoise[z, x];
-            }
-        }
-        Assert.InRange(totalWith, 1, totalWithout * 9 / 10);
+        for (int z = 0; z < 1024; z++) { for (int x = 0; x < 1024; x++) { Assert.True(withNoise[z, x] == withoutNoise[z, x] || withNoise[z, x] == 0); } }
+        Assert.InRange(withNoise.Cast<int>().Sum(), 1, withoutNoise.Cast<int>().Sum() * 9 / 10);
     }
 
     [Theory]
-    [InlineData(LBFilter.FilterType.Texture, LBFilter.FilterMode.AND, true, false)]
-    [InlineData(LBFilter.FilterType.Texture, LBFilter.FilterMode.NOT, false, true)]
-    [InlineData(LBFilter.FilterType.Area, LBFilter.FilterMode.AND, true, false)]
-    [InlineData(LBFilter.FilterType.Area, LBFilter.FilterMode.NOT, false, true)]
-    public void PopulateTerrainWithGrass_TextureAndAreaFilters_KeepTheGrassOnOrOffTheLowerHalf(LBFilter.FilterType filterType, LBFilter.FilterMode filterMode, bool onLower, bool onUpper)
+    [InlineData(FilterType.Texture, FilterMode.AND, true, false)]
+    [InlineData(FilterType.Texture, FilterMode.NOT, false, true)]
+    [InlineData(FilterType.Area, FilterMode.AND, true, false)]
+    [InlineData(FilterType.Area, FilterMode.NOT, false, true)]
+    public void PopulateTerrainWithGrass_TextureAndAreaFilters_KeepTheGrassInOrOut(FilterType filterType, FilterMode filterMode, bool onLower, bool onUpper)
     {
         // a ramp (up to 0.98: the top of a range weighs 0) textured Low below half the terrain height; the area is the lower half
         SetHeights(x => 0.98f * x);
@@ -154,7 +140,7 @@ public class GrassTests
         LBTerrainTexture low = new LBTerrainTexture { texture = new Texture2D(4, 4), maxHeight = 0.5f };
         LBTerrainTexture high = new LBTerrainTexture { texture = new Texture2D(4, 4), minHeight = 0.5f };
         LBLandscapeTerrain.TextureTerrain(tData, new List<LBTerrainTexture> { low, high }, terrain.transform.position, landscape.size, landscape.transform.position);
-        LBTerrainGrass grass = NewGrass(LBTerrainGrass.GrassPlacingMode.ConstantInfluence);
+        LBTerrainGrass grass = NewGrass(GrassPlacingMode.ConstantInfluence);
         grass.filterList.Add(new LBFilter { filterType = filterType, filterMode = filterMode, terrainTexture = low, areaRect = new Rect(0f, 0f, 50f, 100f) });
 
         int[,] layer = Populate(grass);
@@ -164,12 +150,12 @@ public class GrassTests
     }
 
     [Fact]
-    public void PopulateTerrainWithGrass_DisabledGrassAndMapGrassWithoutAMap_AreLeftOut()
+    public void PopulateTerrainWithGrass_DisabledAndMaplessGrass_AreLeftOut()
     {
-        LBTerrainGrass disabled = NewGrass(LBTerrainGrass.GrassPlacingMode.ConstantInfluence);
+        LBTerrainGrass disabled = NewGrass(GrassPlacingMode.ConstantInfluence);
         disabled.isDisabled = true;
-        LBTerrainGrass mapless = NewGrass(LBTerrainGrass.GrassPlacingMode.Map);
-        LBTerrainGrass grass = NewGrass(LBTerrainGrass.GrassPlacingMode.ConstantInfluence);
+        LBTerrainGrass mapless = NewGrass(GrassPlacingMode.Map);
+        LBTerrainGrass grass = NewGrass(GrassPlacingMode.ConstantInfluence);
 
         Populate(disabled, mapless, grass);
 

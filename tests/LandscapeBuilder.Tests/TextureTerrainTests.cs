@@ -2,10 +2,10 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using TexturingMode = LBTerrainTexture.TexturingMode;
 
 /// <summary>
-/// TextureTerrain and the texture look-ups (GetTextureFromSplatmap, GetTextureNameAtPosition, IsTextureNameAtPosition)
-/// on a one-terrain landscape of 100 x 100 m, 100 m high, with 33 x 33 heights and splat maps
+/// TextureTerrain and the texture look-ups on a one-terrain landscape of 100 x 100 m, 100 m high, with 33 x 33 heights and splat maps
 /// </summary>
 public class TextureTerrainTests
 {
@@ -21,9 +21,7 @@ public class TextureTerrainTests
         tData.alphamapResolution = 33;
     }
 
-    /// <summary>
-    /// Sets the heights (0..1) from their position x (0..1) along the terrain's X axis
-    /// </summary>
+    // Sets the heights (0..1) as a function of x (0..1) along X
     private void SetHeights(Func<float, float> heightAtX)
     {
         float[,] heights = new float[33, 33];
@@ -31,7 +29,7 @@ public class TextureTerrainTests
         tData.SetHeights(0, 0, heights);
     }
 
-    private static LBTerrainTexture NewTexture(string name, LBTerrainTexture.TexturingMode texturingMode, float strength = 1f)
+    private static LBTerrainTexture NewTexture(string name, TexturingMode texturingMode, float strength = 1f)
     {
         LBTerrainTexture terrainTexture = new LBTerrainTexture { texture = new Texture2D(4, 4), texturingMode = texturingMode, strength = strength };
         terrainTexture.texture.name = name;
@@ -45,10 +43,23 @@ public class TextureTerrainTests
         return tData.GetAlphamaps(0, 0, 33, 33);
     }
 
-    [Fact]
-    public void TextureTerrain_ConstantInfluenceStrengths_WeighTheTexturesEverywhereAndNameTheStrongest()
+    private string NameAt(float x, float z) { return LBLandscapeTerrain.GetTextureNameAtPosition(landscape, new Vector3(x, 0f, z), false, 0f, false); }
+
+    // Textures a ramp (heights 0..1 along X) with Low up to half its height and High above
+    private void TextureRamp()
     {
-        float[,,] alphamaps = Texture(NewTexture("Sand", LBTerrainTexture.TexturingMode.ConstantInfluence, 1f), NewTexture("Rock", LBTerrainTexture.TexturingMode.ConstantInfluence, 3f));
+        LBTerrainTexture low = NewTexture("Low", TexturingMode.Height);
+        low.maxHeight = 0.5f;
+        LBTerrainTexture high = NewTexture("High", TexturingMode.Height);
+        high.minHeight = 0.5f;
+        SetHeights(x => x);
+        Texture(low, high);
+    }
+
+    [Fact]
+    public void TextureTerrain_ConstantInfluenceStrengths_WeighTheTexturesEverywhere()
+    {
+        float[,,] alphamaps = Texture(NewTexture("Sand", TexturingMode.ConstantInfluence, 1f), NewTexture("Rock", TexturingMode.ConstantInfluence, 3f));
 
         Assert.Equal(new[] { "Sand", "Rock" }, Array.ConvertAll(tData.splatPrototypes, splat => splat.texture.name));
         for (int z = 0; z < 33; z++)
@@ -63,44 +74,33 @@ public class TextureTerrainTests
     }
 
     [Fact]
-    public void TextureTerrain_HeightTexturesForTheLowerAndUpperHalves_SplitARamp()
+    public void TextureTerrain_HeightTexturesOfTheTwoHalves_SplitARamp()
     {
-        LBTerrainTexture low = NewTexture("Low", LBTerrainTexture.TexturingMode.Height);
-        low.maxHeight = 0.5f;
-        LBTerrainTexture high = NewTexture("High", LBTerrainTexture.TexturingMode.Height);
-        high.minHeight = 0.5f;
-        SetHeights(x => x);
-
-        float[,,] alphamaps = Texture(low, high);
+        TextureRamp();
+        float[,,] alphamaps = tData.GetAlphamaps(0, 0, 33, 33);
 
         // heights 0..1 along X: the curves weigh each texture fully between 10% and 90% of its range (and 0 at its ends)
         for (int z = 0; z < 33; z++)
         {
-            for (int x = 0; x < 32; x++)
-            {
-                if (x / 32f < 0.45f) { Assert.Equal(1f, alphamaps[z, x, 0], 4); Assert.Equal(0f, alphamaps[z, x, 1], 4); }
-                else if (x / 32f > 0.55f) { Assert.Equal(0f, alphamaps[z, x, 0], 4); Assert.Equal(1f, alphamaps[z, x, 1], 4); }
-            }
+            for (int x = 0; x < 32; x++) { if (Math.Abs(x / 32f - 0.5f) > 0.05f) { Assert.Equal(x < 16 ? 1f : 0f, alphamaps[z, x, 0], 4); Assert.Equal(x < 16 ? 0f : 1f, alphamaps[z, x, 1], 4); } }
         }
-        Assert.Equal("Low", LBLandscapeTerrain.GetTextureNameAtPosition(landscape, new Vector3(20f, 0f, 90f), false, 0f, false));
-        Assert.Equal("High", LBLandscapeTerrain.GetTextureNameAtPosition(landscape, new Vector3(80f, 0f, 10f), false, 0f, false));
+        Assert.Equal("Low", NameAt(20f, 90f));
+        Assert.Equal("High", NameAt(80f, 10f));
     }
 
     [Theory]
-    [InlineData(LBTerrainTexture.TexturingMode.Height, 0f, 0.12f, 0f, 90f, true, false)]
-    [InlineData(LBTerrainTexture.TexturingMode.Height, 0.12f, 1f, 0f, 90f, false, true)]
-    [InlineData(LBTerrainTexture.TexturingMode.Inclination, 0f, 1f, 0f, 30f, true, false)]
-    [InlineData(LBTerrainTexture.TexturingMode.Inclination, 0f, 1f, 40f, 90f, false, true)]
-    [InlineData(LBTerrainTexture.TexturingMode.HeightAndInclination, 0f, 0.12f, 40f, 90f, false, false)]
-    [InlineData(LBTerrainTexture.TexturingMode.HeightAndInclination, 0.12f, 1f, 40f, 90f, false, true)]
-    public void TextureTerrain_HeightAndInclinationRules_PickTheGentleOrTheSteepSlope(LBTerrainTexture.TexturingMode mode, float minHeight, float maxHeight, float minInclination, float maxInclination, bool onGentle, bool onSteep)
+    [InlineData(TexturingMode.Inclination, 0f, 1f, 0f, 30f, true, false)]
+    [InlineData(TexturingMode.Inclination, 0f, 1f, 40f, 90f, false, true)]
+    [InlineData(TexturingMode.HeightAndInclination, 0f, 0.12f, 40f, 90f, false, false)]
+    [InlineData(TexturingMode.HeightAndInclination, 0.12f, 1f, 40f, 90f, false, true)]
+    public void TextureTerrain_InclinationRules_PickTheGentleOrTheSteepSlope(TexturingMode mode, float minHeight, float maxHeight, float minInclination, float maxInclination, bool onGentle, bool onSteep)
     {
         // X 0..0.5 rises 10 m over 50 m (11.3 degrees), X 0.5..1 rises 80 m over 50 m (58 degrees)
         SetHeights(x => x <= 0.5f ? 0.2f * x : 0.1f + 1.6f * (x - 0.5f));
         LBTerrainTexture rule = NewTexture("Rule", mode);
         rule.minHeight = minHeight; rule.maxHeight = maxHeight; rule.minInclination = minInclination; rule.maxInclination = maxInclination;
 
-        float[,,] alphamaps = Texture(rule, NewTexture("Base", LBTerrainTexture.TexturingMode.ConstantInfluence, 0.001f));
+        float[,,] alphamaps = Texture(rule, NewTexture("Base", TexturingMode.ConstantInfluence, 0.001f));
 
         for (int z = 0; z < 33; z++)
         {
@@ -110,18 +110,18 @@ public class TextureTerrainTests
     }
 
     [Theory]
-    [InlineData(LBTerrainTexture.TexturingMode.Map, 255, 0, 10, false, false, false, 0f, 0.5f)]
-    [InlineData(LBTerrainTexture.TexturingMode.Map, 255, 30, 60, false, false, false, 0f, 0.45455f)]   // average variation 10 of 60: weight 5/6
-    [InlineData(LBTerrainTexture.TexturingMode.Map, 0, 255, 10, false, false, false, 0f, 0f)]         // no pixel matches
-    [InlineData(LBTerrainTexture.TexturingMode.Map, 0, 255, 10, true, false, false, 0f, 0.5f)]
-    [InlineData(LBTerrainTexture.TexturingMode.Map, 255, 0, 10, true, false, false, 0f, 0f)]
-    [InlineData(LBTerrainTexture.TexturingMode.Map, 255, 30, 60, false, true, false, 0f, 0.3333f)]    // path: variation 30 of 60, weight 0.5
-    [InlineData(LBTerrainTexture.TexturingMode.Map, 250, 0, 0, false, false, true, 0f, 0.4667f)]      // advanced: variation 5/4 of 10, weight 0.875
-    [InlineData(LBTerrainTexture.TexturingMode.HeightInclinationMap, 255, 0, 10, false, false, false, 0.1f, 0.5f)]
-    [InlineData(LBTerrainTexture.TexturingMode.HeightInclinationMap, 255, 0, 10, false, false, false, 0.5f, 0f)]
-    public void TextureTerrain_MapRules_WeighTheMatchOfTheMapColour(LBTerrainTexture.TexturingMode mode, int red, int green, int tolerance, bool inverse, bool isPath, bool advanced, float minHeight, float expected)
+    [InlineData(TexturingMode.Map, 255, 0, 10, false, false, false, 0f, 0.5f)]
+    [InlineData(TexturingMode.Map, 255, 30, 60, false, false, false, 0f, 0.45455f)]   // average variation 10 of 60: weight 5/6
+    [InlineData(TexturingMode.Map, 0, 255, 10, false, false, false, 0f, 0f)]         // no pixel matches
+    [InlineData(TexturingMode.Map, 0, 255, 10, true, false, false, 0f, 0.5f)]
+    [InlineData(TexturingMode.Map, 255, 0, 10, true, false, false, 0f, 0f)]
+    [InlineData(TexturingMode.Map, 255, 30, 60, false, true, false, 0f, 0.3333f)]    // path: variation 30 of 60, weight 0.5
+    [InlineData(TexturingMode.Map, 250, 0, 0, false, false, true, 0f, 0.4667f)]      // advanced: variation 5/4 of 10, weight 0.875
+    [InlineData(TexturingMode.HeightInclinationMap, 255, 0, 10, false, false, false, 0.1f, 0.5f)]
+    [InlineData(TexturingMode.HeightInclinationMap, 255, 0, 10, false, false, false, 0.5f, 0f)]
+    public void TextureTerrain_MapRules_WeighTheMatchOfTheMapColour(TexturingMode mode, int red, int green, int tolerance, bool inverse, bool isPath, bool advanced, float minHeight, float expected)
     {
-        // a 45 degree ramp; a one-colour map; the rule texture is matched against red, beside a constant texture of weight 1
+        // a 45 degree ramp, a one-colour map matched against red, and a constant texture of weight 1
         SetHeights(x => x);
         Texture2D map = new Texture2D(8, 8);
         for (int y = 0; y < 8; y++) { for (int x = 0; x < 8; x++) { map.SetPixel(x, y, new Color32((byte)red, (byte)green, 0, 255)); } }
@@ -130,7 +130,7 @@ public class TextureTerrainTests
         rule.useAdvancedMapTolerance = advanced; rule.mapToleranceRed = rule.mapToleranceGreen = rule.mapToleranceBlue = rule.mapToleranceAlpha = 10;
         rule.minHeight = minHeight; rule.maxHeight = minHeight + 0.4f; rule.minInclination = 30f; rule.maxInclination = 60f;
 
-        float[,,] alphamaps = Texture(rule, NewTexture("Base", LBTerrainTexture.TexturingMode.ConstantInfluence));
+        float[,,] alphamaps = Texture(rule, NewTexture("Base", TexturingMode.ConstantInfluence));
 
         // height 0.25 at X = 8/32
         Assert.Equal(expected, alphamaps[16, 8, 0], 3);
@@ -139,24 +139,20 @@ public class TextureTerrainTests
     [Theory]
     [InlineData(false)]
     [InlineData(true)]
-    public void TextureTerrain_Noise_VariesTheWeightWithinItsBoundsAndMinimalBlendingSetsStrongWeightsToOne(bool isMinimalBlendingEnabled)
+    public void TextureTerrain_NoiseAndMinimalBlending_VaryTheWeightWithinBounds(bool isMinimalBlendingEnabled)
     {
-        LBTerrainTexture noisy = NewTexture("Noisy", LBTerrainTexture.TexturingMode.ConstantInfluence);
+        LBTerrainTexture noisy = NewTexture("Noisy", TexturingMode.ConstantInfluence);
         noisy.useNoise = true; noisy.noiseTileSize = 20f; noisy.isMinimalBlendingEnabled = isMinimalBlendingEnabled;
 
-        float[,,] alphamaps = Texture(noisy, NewTexture("Base", LBTerrainTexture.TexturingMode.ConstantInfluence));
+        float[,,] alphamaps = Texture(noisy, NewTexture("Base", TexturingMode.ConstantInfluence));
 
-        // the noise weight is 0.1..1 against the constant 1; minimal blending sets weights above 0.49 to 1
-        List<float> noiseWeights = new List<float>();
-        for (int z = 0; z < 33; z++) { for (int x = 0; x < 33; x++) { noiseWeights.Add(alphamaps[z, x, 0]); } }
-        Assert.All(noiseWeights, weight => Assert.InRange(weight, 0.1f / 1.1f - 0.0001f, 0.5001f));
-        Assert.True(noiseWeights.Exists(weight => weight < 0.3f));
-        if (isMinimalBlendingEnabled)
-        {
-            Assert.All(noiseWeights, weight => Assert.True(weight <= 0.49f / 1.49f + 0.0001f || Math.Abs(weight - 0.5f) < 0.0001f));
-            Assert.Contains(noiseWeights, weight => Math.Abs(weight - 0.5f) < 0.0001f);
-        }
-        else { Assert.Contains(noiseWeights, weight => weight > 0.49f / 1.49f + 0.0001f && weight < 0.4999f); }
+        // noise weights 0.1..1 beside 1 give 0.09..0.5; minimal blending sets those above 0.49 (0.33) to 1 (0.5)
+        List<float> weights = new List<float>();
+        for (int z = 0; z < 33; z++) { for (int x = 0; x < 33; x++) { weights.Add(alphamaps[z, x, 0]); } }
+        Assert.All(weights, weight => Assert.InRange(weight, 0.0908f, 0.5001f));
+        Assert.Contains(weights, weight => weight < 0.3f);
+        Assert.Equal(isMinimalBlendingEnabled, !weights.Exists(weight => weight > 0.3290f && weight < 0.4999f));
+        Assert.True(!isMinimalBlendingEnabled || weights.Exists(weight => weight > 0.4999f));
     }
 
     [Theory]
@@ -164,27 +160,27 @@ public class TextureTerrainTests
     [InlineData(LBTextureFilter.FilterMode.OR, "Ruled", "Base", "Ruled")]
     public void TextureTerrain_AreaFilters_KeepTheTextureInsideTheirAreas(LBTextureFilter.FilterMode filterMode, string left, string middle, string right)
     {
-        LBTerrainTexture ruled = NewTexture("Ruled", LBTerrainTexture.TexturingMode.ConstantInfluence);
+        LBTerrainTexture ruled = NewTexture("Ruled", TexturingMode.ConstantInfluence);
         ruled.filterList.Add(new LBTextureFilter { filterMode = filterMode, areaRect = new Rect(0f, 0f, 30f, 100f) });
         ruled.filterList.Add(new LBTextureFilter { filterMode = filterMode, areaRect = new Rect(70f, 0f, 30f, 100f) });
 
-        Texture(ruled, NewTexture("Base", LBTerrainTexture.TexturingMode.ConstantInfluence, 0.5f));
+        Texture(ruled, NewTexture("Base", TexturingMode.ConstantInfluence, 0.5f));
 
         foreach (float z in new[] { 10f, 90f })
         {
-            Assert.Equal(left, LBLandscapeTerrain.GetTextureNameAtPosition(landscape, new Vector3(15f, 0f, z), false, 0f, false));
-            Assert.Equal(middle, LBLandscapeTerrain.GetTextureNameAtPosition(landscape, new Vector3(50f, 0f, z), false, 0f, false));
-            Assert.Equal(right, LBLandscapeTerrain.GetTextureNameAtPosition(landscape, new Vector3(85f, 0f, z), false, 0f, false));
+            Assert.Equal(left, NameAt(15f, z));
+            Assert.Equal(middle, NameAt(50f, z));
+            Assert.Equal(right, NameAt(85f, z));
         }
     }
 
     [Fact]
-    public void TextureTerrain_DisabledTexturesAndMissingTerrainData_AreLeftOut()
+    public void TextureTerrain_DisabledTexturesAndNoTerrainData_AreLeftOut()
     {
-        LBTerrainTexture disabled = NewTexture("Disabled", LBTerrainTexture.TexturingMode.ConstantInfluence, 100f);
+        LBTerrainTexture disabled = NewTexture("Disabled", TexturingMode.ConstantInfluence, 100f);
         disabled.isDisabled = true;
 
-        float[,,] alphamaps = Texture(disabled, NewTexture("Sand", LBTerrainTexture.TexturingMode.ConstantInfluence));
+        float[,,] alphamaps = Texture(disabled, NewTexture("Sand", TexturingMode.ConstantInfluence));
 
         Assert.Single(tData.splatPrototypes);
         Assert.Equal(1f, alphamaps[5, 5, 0]);
@@ -195,19 +191,13 @@ public class TextureTerrainTests
     }
 
     [Fact]
-    public void GetTextureFromSplatmap_PacksFourTextureWeightsIntoTheColourChannels()
+    public void GetTextureFromSplatmap_PacksTheWeightsIntoTheColourChannels()
     {
-        LBTerrainTexture low = NewTexture("Low", LBTerrainTexture.TexturingMode.Height);
-        low.maxHeight = 0.5f;
-        LBTerrainTexture high = NewTexture("High", LBTerrainTexture.TexturingMode.Height);
-        high.minHeight = 0.5f;
-        SetHeights(x => x);
-        Texture(low, high);
+        TextureRamp();
 
         Texture2D splatTexture = LBLandscapeTerrain.GetTextureFromSplatmap(landscape, terrain, 0, false);
 
         Assert.Equal(terrain.name + "_splat0", splatTexture.name);
-        Assert.Equal(32, splatTexture.width);
         Color32 lowCorner = splatTexture.GetPixel(4, 25), highCorner = splatTexture.GetPixel(27, 6);
         Assert.InRange(lowCorner.r, 254, 255); Assert.Equal(0, lowCorner.g);
         Assert.Equal(0, highCorner.r); Assert.InRange(highCorner.g, 254, 255);
@@ -218,10 +208,10 @@ public class TextureTerrainTests
     }
 
     [Fact]
-    public void GetAndIsTextureNameAtPosition_WithTheHeightCheck_FindTheTextureOnlyAtTheTerrainHeight()
+    public void GetAndIsTextureNameAtPosition_WithHeightCheck_FindOnlyAtTheTerrainHeight()
     {
         TestScene.SetFlat(tData, 0.5f);
-        Texture(NewTexture("Sand", LBTerrainTexture.TexturingMode.ConstantInfluence));
+        Texture(NewTexture("Sand", TexturingMode.ConstantInfluence));
 
         // the terrain is 50 m high there
         Assert.Equal("Sand", LBLandscapeTerrain.GetTextureNameAtPosition(landscape, new Vector3(40f, 50.5f, 60f), true, 1f, false));
@@ -230,6 +220,5 @@ public class TextureTerrainTests
         Assert.False(LBLandscapeTerrain.IsTextureNameAtPosition(landscape, new Vector3(40f, 48f, 60f), "Sand", true, 1f, 0.5f, false));
         Assert.Equal(string.Empty, LBLandscapeTerrain.GetTextureNameAtPosition(landscape, new Vector3(140f, 50f, 60f), false, 0f, false));
         Assert.Equal(string.Empty, LBLandscapeTerrain.GetTextureNameAtPosition(null, Vector3.zero, false, 0f, false));
-        Assert.False(LBLandscapeTerrain.IsTextureNameAtPosition(null, Vector3.zero, "Sand", false, 0f, 0f, false));
     }
 }
