@@ -23,14 +23,6 @@ public class GrassTests
         tData = terrain.terrainData;
     }
 
-    // Sets the heights (0..1) as a function of x (0..1) along X
-    private void SetHeights(Func<float, float> heightAtX)
-    {
-        float[,] heights = new float[33, 33];
-        for (int z = 0; z < 33; z++) { for (int x = 0; x < 33; x++) { heights[z, x] = heightAtX(x / 32f); } }
-        tData.SetHeights(0, 0, heights);
-    }
-
     private static LBTerrainGrass NewGrass(GrassPlacingMode grassPlacingMode)
     {
         return new LBTerrainGrass { texture = new Texture2D(4, 4), grassPlacingMode = grassPlacingMode, useNoise = false };
@@ -78,7 +70,7 @@ public class GrassTests
     public void PopulateTerrainWithGrass_PlacingModes_PickTheGentleOrTheSteepSlope(GrassPlacingMode mode, float minHeight, float maxHeight, float minInclination, float maxInclination, bool mapMatches, bool onGentle, bool onSteep)
     {
         // X 0..0.5 rises 10 m over 50 m (11.3 degrees), X 0.5..1 rises 80 m over 50 m (58 degrees); the map is red where X < 0.5
-        SetHeights(x => x <= 0.5f ? 0.2f * x : 0.1f + 1.6f * (x - 0.5f));
+        TestScene.SetHeightsAlongX(tData, x => x <= 0.5f ? 0.2f * x : 0.1f + 1.6f * (x - 0.5f));
         LBTerrainGrass grass = NewGrass(mode);
         grass.minPopulatedHeight = minHeight; grass.maxPopulatedHeight = maxHeight; grass.minInclination = minInclination; grass.maxInclination = maxInclination;
         grass.map = new Texture2D(8, 8);
@@ -98,7 +90,7 @@ public class GrassTests
     public void PopulateTerrainWithGrass_PatchFading_ThinsTheGrassAtTheEdgeOrNot(LBTerrainGrass.GrassPatchFadingMode fadingMode, int maxAtEdge)
     {
         // heights 0..1 along X; the grass grows to half the height and fades in the last 10% of its range
-        SetHeights(x => x);
+        TestScene.SetHeightsAlongX(tData, x => x);
         LBTerrainGrass grass = NewGrass(GrassPlacingMode.Height);
         grass.maxPopulatedHeight = 0.5f;
         grass.grassPatchFadingMode = fadingMode;
@@ -135,7 +127,7 @@ public class GrassTests
     public void PopulateTerrainWithGrass_TextureAndAreaFilters_KeepTheGrassInOrOut(FilterType filterType, FilterMode filterMode, bool onLower, bool onUpper)
     {
         // a ramp (up to 0.98: the top of a range weighs 0) textured Low below half the terrain height; the area is the lower half
-        SetHeights(x => 0.98f * x);
+        TestScene.SetHeightsAlongX(tData, x => 0.98f * x);
         tData.alphamapResolution = 33;
         LBTerrainTexture low = new LBTerrainTexture { texture = new Texture2D(4, 4), maxHeight = 0.5f };
         LBTerrainTexture high = new LBTerrainTexture { texture = new Texture2D(4, 4), minHeight = 0.5f };

@@ -43,14 +43,6 @@ public class MeshTests
         tData = terrain.terrainData;
     }
 
-    // Heights rising from 0 to 1 along X
-    private void SetRamp()
-    {
-        float[,] heights = new float[33, 33];
-        for (int z = 0; z < 33; z++) { for (int x = 0; x < 33; x++) { heights[z, x] = x / 32f; } }
-        tData.SetHeights(0, 0, heights);
-    }
-
     private static Vector3 Position(CombineInstance instance) { return Column(instance, 3); }
 
     private static Vector3 Column(CombineInstance instance, int column)
@@ -122,7 +114,7 @@ public class MeshTests
             AssertNear(Quaternion.Euler(10f, 90f, 0f) * new Vector3(0f, 0f, 2f), Column(instance, 2));
         });
         // on a 45 degree ramp along X, aligned to the terrain: the mesh's up is the terrain normal
-        SetRamp();
+        TestScene.SetHeightsAlongX(tData, x => x);
         rocks.isTerrainAligned = true; rocks.XRotation = 0f; rocks.fixedYRotation = 0f; rocks.minScale = rocks.maxScale = 1f;
         Assert.All(Populate(rocks), instance =>
         {
@@ -136,7 +128,7 @@ public class MeshTests
     {
         // a 100 m ramp along X (45 degrees), heights 3.125 m apart; one mesh and 20 m flattened around it, raised 5 m
         UseLandscapeOf100Metres();
-        SetRamp();
+        TestScene.SetHeightsAlongX(tData, x => x);
         LBLandscapeMesh rocks = NewMesh(100);
         rocks.isTerrainFlattened = true; rocks.flattenDistance = 20f; rocks.flattenHeightOffset = 5f;
 

@@ -47,11 +47,16 @@ public static class TestScene
     /// <summary>
     /// Sets every height of the terrain data to the normalised height
     /// </summary>
-    public static void SetFlat(TerrainData tData, float normalisedHeight)
+    public static void SetFlat(TerrainData tData, float normalisedHeight) { SetHeightsAlongX(tData, x => normalisedHeight); }
+
+    /// <summary>
+    /// Sets the normalised heights of the terrain data as a function of the fraction (0..1) along X
+    /// </summary>
+    public static void SetHeightsAlongX(TerrainData tData, System.Func<float, float> heightAtX)
     {
         int resolution = tData.heightmapResolution;
         float[,] heights = new float[resolution, resolution];
-        for (int z = 0; z < resolution; z++) { for (int x = 0; x < resolution; x++) { heights[z, x] = normalisedHeight; } }
+        for (int z = 0; z < resolution; z++) { for (int x = 0; x < resolution; x++) { heights[z, x] = heightAtX(x / (resolution - 1f)); } }
         tData.SetHeights(0, 0, heights);
     }
 }

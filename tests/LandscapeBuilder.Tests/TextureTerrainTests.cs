@@ -21,14 +21,6 @@ public class TextureTerrainTests
         tData.alphamapResolution = 33;
     }
 
-    // Sets the heights (0..1) as a function of x (0..1) along X
-    private void SetHeights(Func<float, float> heightAtX)
-    {
-        float[,] heights = new float[33, 33];
-        for (int z = 0; z < 33; z++) { for (int x = 0; x < 33; x++) { heights[z, x] = heightAtX(x / 32f); } }
-        tData.SetHeights(0, 0, heights);
-    }
-
     private static LBTerrainTexture NewTexture(string name, TexturingMode texturingMode, float strength = 1f)
     {
         LBTerrainTexture terrainTexture = new LBTerrainTexture { texture = new Texture2D(4, 4), texturingMode = texturingMode, strength = strength };
@@ -52,7 +44,7 @@ public class TextureTerrainTests
         low.maxHeight = 0.5f;
         LBTerrainTexture high = NewTexture("High", TexturingMode.Height);
         high.minHeight = 0.5f;
-        SetHeights(x => x);
+        TestScene.SetHeightsAlongX(tData, x => x);
         Texture(low, high);
     }
 
@@ -96,7 +88,7 @@ public class TextureTerrainTests
     public void TextureTerrain_InclinationRules_PickTheGentleOrTheSteepSlope(TexturingMode mode, float minHeight, float maxHeight, float minInclination, float maxInclination, bool onGentle, bool onSteep)
     {
         // X 0..0.5 rises 10 m over 50 m (11.3 degrees), X 0.5..1 rises 80 m over 50 m (58 degrees)
-        SetHeights(x => x <= 0.5f ? 0.2f * x : 0.1f + 1.6f * (x - 0.5f));
+        TestScene.SetHeightsAlongX(tData, x => x <= 0.5f ? 0.2f * x : 0.1f + 1.6f * (x - 0.5f));
         LBTerrainTexture rule = NewTexture("Rule", mode);
         rule.minHeight = minHeight; rule.maxHeight = maxHeight; rule.minInclination = minInclination; rule.maxInclination = maxInclination;
 
@@ -122,7 +114,7 @@ public class TextureTerrainTests
     public void TextureTerrain_MapRules_WeighTheMatchOfTheMapColour(TexturingMode mode, int red, int green, int tolerance, bool inverse, bool isPath, bool advanced, float minHeight, float expected)
     {
         // a 45 degree ramp, a one-colour map matched against red, and a constant texture of weight 1
-        SetHeights(x => x);
+        TestScene.SetHeightsAlongX(tData, x => x);
         Texture2D map = new Texture2D(8, 8);
         for (int y = 0; y < 8; y++) { for (int x = 0; x < 8; x++) { map.SetPixel(x, y, new Color32((byte)red, (byte)green, 0, 255)); } }
         LBTerrainTexture rule = NewTexture("Rule", mode);

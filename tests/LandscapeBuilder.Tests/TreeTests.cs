@@ -23,14 +23,6 @@ public class TreeTests
         tData = terrain.terrainData;
     }
 
-    // Sets the heights (0..1) as a function of x (0..1) along X
-    private void SetHeights(Func<float, float> heightAtX)
-    {
-        float[,] heights = new float[33, 33];
-        for (int z = 0; z < 33; z++) { for (int x = 0; x < 33; x++) { heights[z, x] = heightAtX(x / 32f); } }
-        tData.SetHeights(0, 0, heights);
-    }
-
     private static LBTerrainTree NewTree(TreePlacingMode treePlacingMode, int maxTreesPerSqrKm, float minProximity = 0f)
     {
         return new LBTerrainTree { prefab = new GameObject("Tree"), treePlacingMode = treePlacingMode, maxTreesPerSqrKm = maxTreesPerSqrKm, minProximity = minProximity, useNoise = false };
@@ -76,7 +68,7 @@ public class TreeTests
     public void PopulateTerrainWithTrees_PlacingModes_PickTheGentleOrTheSteepSlope(TreePlacingMode mode, float minHeight, float maxHeight, float minInclination, float maxInclination, bool mapMatches, bool onGentle, bool onSteep)
     {
         // X 0..0.5 rises 100 m over 500 m (11.3 degrees), X 0.5..1 rises 800 m over 500 m (58 degrees); a map of one colour
-        SetHeights(x => x <= 0.5f ? 0.2f * x : 0.1f + 1.6f * (x - 0.5f));
+        TestScene.SetHeightsAlongX(tData, x => x <= 0.5f ? 0.2f * x : 0.1f + 1.6f * (x - 0.5f));
         LBTerrainTree tree = NewTree(mode, 200);
         tree.minHeight = minHeight; tree.maxHeight = maxHeight; tree.minInclination = minInclination; tree.maxInclination = maxInclination;
         tree.map = new Texture2D(4, 4);
@@ -117,7 +109,7 @@ public class TreeTests
     [Fact]
     public void PopulateTerrainWithTrees_ScalingModesAndOffset_ScaleAndRaiseEachTree()
     {
-        SetHeights(x => x);
+        TestScene.SetHeightsAlongX(tData, x => x);
         LBTerrainTree tree = NewTree(TreePlacingMode.Height, 100);
         tree.minScale = 0.5f; tree.maxScale = 2f; tree.lockWidthToHeight = false; tree.offsetY = 100f;
 
@@ -189,7 +181,7 @@ public class TreeTests
     public void PopulateTerrainWithTrees_TextureFilters_KeepTheTreesOnOrOffTheTexture(FilterMode filterMode, bool isTextureOnTerrain, bool onLow, bool onHigh)
     {
         // a ramp (up to 0.98, the top of a range weighs 0) textured Low below half the terrain height and High above
-        SetHeights(x => 0.98f * x);
+        TestScene.SetHeightsAlongX(tData, x => 0.98f * x);
         tData.alphamapResolution = 33;
         LBTerrainTexture low = new LBTerrainTexture { texture = new Texture2D(4, 4), maxHeight = 0.5f };
         LBTerrainTexture high = new LBTerrainTexture { texture = new Texture2D(4, 4), minHeight = 0.5f };
