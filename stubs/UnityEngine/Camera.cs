@@ -8,18 +8,16 @@ namespace UnityEngine
     {
         public float farClipPlane { get; set; } = 1000f;
 
-        public float nearClipPlane { get; set; } = 0.3f;
-
         /// <summary>
-        /// The first enabled camera on an active GameObject tagged "MainCamera", or null.
+        /// The first enabled camera on a GameObject tagged "MainCamera", or null.
         /// </summary>
         public static Camera main
         {
             get
             {
-                foreach (GameObject gameObject in GameObject.scene)
+                foreach (GameObject gameObject in GameObject.FindGameObjectsWithTag("MainCamera"))
                 {
-                    Camera camera = gameObject.tag == "MainCamera" && gameObject.activeInHierarchy ? gameObject.GetComponent<Camera>() : null;
+                    Camera camera = gameObject.GetComponent<Camera>();
                     if (camera != null && camera.enabled) { return camera; }
                 }
                 return null;

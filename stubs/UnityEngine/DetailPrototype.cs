@@ -7,13 +7,5 @@ namespace UnityEngine
     public sealed class DetailPrototype
     {
         public Texture2D prototypeTexture { get; set; }
-
-        public float minWidth { get; set; } = 1f;
-
-        public float maxWidth { get; set; } = 2f;
-
-        public float minHeight { get; set; } = 1f;
-
-        public float maxHeight { get; set; } = 2f;
     }
 }

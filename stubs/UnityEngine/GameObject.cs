@@ -30,12 +30,6 @@ namespace UnityEngine
 
         public int layer { get; set; }
 
-        public bool activeSelf { get; private set; } = true;
-
-        public bool activeInHierarchy { get { return activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
-
-        public void SetActive(bool value) { activeSelf = value; }
-
         /// <summary>
         /// Adds a new component of the type (a Transform is never added twice).
         /// </summary>
@@ -61,46 +55,39 @@ namespace UnityEngine
         public T GetComponentInChildren<T>(bool includeInactive = false) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
 
         /// <summary>
-        /// The components of the type on this object and its descendants, depth first (inactive objects only if asked).
+        /// The components of the type on this object and its descendants, depth first (every object is active here).
         /// </summary>
         public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
         {
             List<Component> found = new List<Component>();
-            CollectComponents(type, includeInactive, found);
+            CollectComponents(type, found);
             return found.ToArray();
         }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray(); }
 
-        void CollectComponents(Type type, bool includeInactive, List<Component> found)
+        void CollectComponents(Type type, List<Component> found)
         {
-            if (!includeInactive && !activeInHierarchy) { return; }
             found.AddRange(componentList.FindAll(type.IsInstanceOfType));
-            for (int i = 0; i < transform.childCount; i++) { transform.GetChild(i).gameObject.CollectComponents(type, includeInactive, found); }
+            for (int i = 0; i < transform.childCount; i++) { transform.GetChild(i).gameObject.CollectComponents(type, found); }
         }
 
         /// <summary>
-        /// The first active object of the scene with that name, or null.
+        /// The first object of the scene with that name, or null.
         /// </summary>
-        public static GameObject Find(string name) { return scene.Find(gameObject => gameObject.name == name && gameObject.activeInHierarchy); }
+        public static GameObject Find(string name) { return scene.Find(gameObject => gameObject.name == name); }
 
         /// <summary>
-        /// The active objects of the scene with that tag.
+        /// The objects of the scene with that tag.
         /// </summary>
-        public static GameObject[] FindGameObjectsWithTag(string tag) { return scene.FindAll(gameObject => gameObject.tag == tag && gameObject.activeInHierarchy).ToArray(); }
+        public static GameObject[] FindGameObjectsWithTag(string tag) { return scene.FindAll(gameObject => gameObject.tag == tag).ToArray(); }
 
         /// <summary>
-        /// A unit cube centred on the origin, with a MeshFilter, a MeshRenderer and a BoxCollider.
+        /// A primitive shape: an object with a MeshFilter, a MeshRenderer and a BoxCollider (no mesh is drawn here).
         /// </summary>
         public static GameObject CreatePrimitive(PrimitiveType type)
         {
-            GameObject primitive = new GameObject(type.ToString(), typeof(MeshFilter), typeof(MeshRenderer), typeof(BoxCollider));
-            Vector3[] corners = new Vector3[8];
-            for (int i = 0; i < 8; i++) { corners[i] = new Vector3((i & 1) - 0.5f, (i >> 1 & 1) - 0.5f, (i >> 2) - 0.5f); }
-            Mesh mesh = new Mesh { name = type.ToString(), vertices = corners };
-            mesh.triangles = new int[] { 0, 2, 3, 0, 3, 1, 5, 7, 6, 5, 6, 4, 4, 6, 2, 4, 2, 0, 1, 3, 7, 1, 7, 5, 1, 5, 4, 1, 4, 0, 2, 6, 7, 2, 7, 3 };
-            primitive.GetComponent<MeshFilter>().sharedMesh = mesh;
-            return primitive;
+            return new GameObject(type.ToString(), typeof(MeshFilter), typeof(MeshRenderer), typeof(BoxCollider));
         }
     }
 }

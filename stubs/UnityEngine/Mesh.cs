@@ -4,18 +4,12 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
     /// <summary>
-    /// Vertices, triangles, colours and UV channels; the array getters return copies.
+    /// Colours and UV channels; the getters return copies.
     /// </summary>
     public sealed class Mesh : Object
     {
-        Vector3[] vertexArray = new Vector3[0];
-        int[] triangleArray = new int[0];
         Color[] colorArray = new Color[0];
         readonly List<Vector4>[] uvChannels = new List<Vector4>[8];
-
-        public Vector3[] vertices { get { return (Vector3[])vertexArray.Clone(); } set { vertexArray = (Vector3[])value.Clone(); } }
-
-        public int[] triangles { get { return (int[])triangleArray.Clone(); } set { triangleArray = (int[])value.Clone(); } }
 
         public Color[] colors { get { return (Color[])colorArray.Clone(); } set { colorArray = (Color[])value.Clone(); } }
 

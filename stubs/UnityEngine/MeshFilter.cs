@@ -6,6 +6,5 @@ namespace UnityEngine
     /// </summary>
     public sealed class MeshFilter : Component
     {
-        public Mesh sharedMesh { get; set; }
     }
 }

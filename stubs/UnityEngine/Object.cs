@@ -1,5 +1,7 @@
 // Stand-in for Unity's engine API (UnityEngine.Object): only the members Landscape Builder calls, doing the real work on real data.
 using System;
+using System.Collections;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -50,13 +52,7 @@ namespace UnityEngine
         /// </summary>
         public static T Instantiate<T>(T original) where T : Object
         {
-            GameObject gameObject = original as GameObject ?? (original as Component)?.gameObject;
-            if (gameObject == null)
-            {
-                Object copy = (Object)((Object)original).MemberwiseClone();
-                copy.name = original.name + "(Clone)";
-                return (T)copy;
-            }
+            GameObject gameObject = original as GameObject ?? (original as Component).gameObject;
             GameObject clone = CloneHierarchy(gameObject);
             clone.name = gameObject.name + "(Clone)";
             return (T)(original is GameObject ? clone : (Object)clone.componentList[gameObject.componentList.IndexOf(original as Component)]);
@@ -77,7 +73,6 @@ namespace UnityEngine
         static GameObject CloneHierarchy(GameObject original)
         {
             GameObject clone = new GameObject(original.name) { tag = original.tag, layer = original.layer };
-            clone.SetActive(original.activeSelf);
             clone.transform.localPosition = original.transform.localPosition;
             clone.transform.localRotation = original.transform.localRotation;
             clone.transform.localScale = original.transform.localScale;
@@ -86,6 +81,17 @@ namespace UnityEngine
                 if (component is Transform) { continue; }
                 Component copy = (Component)component.MemberwiseClone();
                 copy.gameObject = clone;
+                foreach (FieldInfo field in copy.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+                {
+                    // serialized values that are not engine objects are copied, as Unity copies them; lists and arrays get their own copy
+                    object value = field.GetValue(copy);
+                    if (value is Array) { field.SetValue(copy, ((Array)value).Clone()); }
+                    else if (value is IList) { field.SetValue(copy, Activator.CreateInstance(value.GetType(), value)); }
+                    else if (value != null && !(value is Object) && !(value is string) && value.GetType().IsClass && value.GetType().IsSerializable)
+                    {
+                        field.SetValue(copy, typeof(object).GetMethod("MemberwiseClone", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(value, null));
+                    }
+                }
                 clone.componentList.Add(copy);
             }
             for (int i = 0; i < original.transform.childCount; i++)
@@ -96,13 +102,13 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// The first component of the type on an active GameObject of the scene, or null.
+        /// The first component of the type on a GameObject of the scene, or null.
         /// </summary>
         public static Object FindObjectOfType(Type type)
         {
             foreach (GameObject gameObject in GameObject.scene)
             {
-                Component component = gameObject.activeInHierarchy ? gameObject.GetComponent(type) : null;
+                Component component = gameObject.GetComponent(type);
                 if (component != null) { return component; }
             }
             return null;

@@ -8,22 +8,12 @@ namespace UnityEngine
     /// </summary>
     public class Renderer : Component
     {
-        Material ownMaterial;
-
         public Material sharedMaterial { get; set; }
 
         /// <summary>
-        /// This renderer's own material: reading it first copies the shared material, setting it makes the value its own.
+        /// The renderer's material (only set here, so the same as sharedMaterial).
         /// </summary>
-        public Material material
-        {
-            get
-            {
-                if (sharedMaterial != null && !ReferenceEquals(sharedMaterial, ownMaterial)) { sharedMaterial = ownMaterial = new Material(sharedMaterial); }
-                return sharedMaterial;
-            }
-            set { sharedMaterial = ownMaterial = value; }
-        }
+        public Material material { get { return sharedMaterial; } set { sharedMaterial = value; } }
 
         public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
     }

@@ -188,8 +188,6 @@ namespace UnityEngine
 
         public TreeInstance[] treeInstances { get { return Copy(instances); } set { instances = Copy(value); } }
 
-        public int treeInstanceCount { get { return instances.Length; } }
-
         /// <summary>
         /// Reloads the prototypes after their objects changed; nothing is cached from them here.
         /// </summary>

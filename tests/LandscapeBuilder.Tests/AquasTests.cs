@@ -141,6 +141,7 @@ public class AquasTests
         Assert.True(lensEffects.gameObjects.useSquaredPlanes);
         Assert.Same(mainCamera, lensEffects.gameObjects.mainCamera);
         Assert.Equal(new[] { water }, lensEffects.gameObjects.waterPlanes);
+        Assert.Null(underWaterFXPrefab.GetComponent<AQUAS_LensEffects>().gameObjects.mainCamera); // the prefab stays as it was
         Assert.Equal(500f, mainCamera.GetComponent<Camera>().farClipPlane);
         Assert.Equal(4, water.transform.Find("Borders").childCount);
 

@@ -15,7 +15,7 @@ public class LBPath
     /// <summary>The width (metres) of the path at each point of positionList</summary>
     public List<float> widthList = new List<float>();
     /// <summary>Distance (metres) between the points sampled along the spline</summary>
-    public float pathResolution = 2f;
+    private const float pathResolution = 2f;
     /// <summary>Width (metres) over which the path blends into the terrain at its edges</summary>
     public float edgeBlendWidth = 0f;
     /// <summary>Blend the path into the terrain at its first and at its last point</summary>
@@ -25,11 +25,11 @@ public class LBPath
     public bool closedCircuit = false;
 
     /// <summary>Distance along the path from the first point to each point of positionList (then back to the first on a closed circuit)</summary>
-    public float[] cachedPathPointDistances;
+    private float[] cachedPathPointDistances;
     /// <summary>The points sampled along the centre of the path (on a closed circuit the last repeats the first)</summary>
     public Vector3[] cachedCentreSplinePoints;
     /// <summary>The width of the path at each of cachedCentreSplinePoints</summary>
-    public float[] cachedCentreSplineWidths;
+    private float[] cachedCentreSplineWidths;
 
     /// <summary>
     /// Fill cachedPathPointDistances from positionList

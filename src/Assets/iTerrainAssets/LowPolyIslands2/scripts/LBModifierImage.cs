@@ -18,21 +18,9 @@ public class LBModifierImage
     public float heightOffset = 0f;
     /// <summary>Landforms of the Valleys and Lakes categories are cut into the terrain</summary>
     public LBModifierOperations.ModifierLandformCategory modifierLandformCategory = LBModifierOperations.ModifierLandformCategory.Hills;
+    /// <summary>The lowest (x) and highest (y) greyscale of the image</summary>
+    public Vector2 ImageGrayscaleMinMax { get; set; } = new Vector2(0f, 1f);
+
     /// <summary>The image's greyscale range, ImageGrayscaleMinMax.y - ImageGrayscaleMinMax.x</summary>
-    public float imageGrayscaleRange = 1f;
-
-    private Vector2 imageGrayscaleMinMax = new Vector2(0f, 1f);
-
-    /// <summary>
-    /// The lowest (x) and highest (y) greyscale of the image; setting it updates imageGrayscaleRange
-    /// </summary>
-    public Vector2 ImageGrayscaleMinMax
-    {
-        get { return imageGrayscaleMinMax; }
-        set
-        {
-            imageGrayscaleMinMax = value;
-            imageGrayscaleRange = value.y - value.x;
-        }
-    }
+    public float imageGrayscaleRange { get { return ImageGrayscaleMinMax.y - ImageGrayscaleMinMax.x; } }
 }

@@ -26,14 +26,6 @@ public class LBTerrainGrass
 
     /// <summary>The grass texture</summary>
     public Texture2D texture;
-    /// <summary>Smallest width in metres of the grass</summary>
-    public float minWidth = 1f;
-    /// <summary>Largest width in metres of the grass</summary>
-    public float maxWidth = 2f;
-    /// <summary>Smallest height in metres of the grass</summary>
-    public float minHeight = 1f;
-    /// <summary>Largest height in metres of the grass</summary>
-    public float maxHeight = 2f;
     /// <summary>How the places for the grass are chosen</summary>
     public GrassPlacingMode grassPlacingMode = GrassPlacingMode.HeightAndInclination;
     /// <summary>Lowest height, normalised 0-1 of the terrain height</summary>
@@ -78,10 +70,6 @@ public class LBTerrainGrass
     /// </summary>
     public static List<DetailPrototype> ToDetailPrototypeList(List<LBTerrainGrass> terrainGrassList)
     {
-        return terrainGrassList.ConvertAll(terrainGrass => new DetailPrototype
-        {
-            prototypeTexture = terrainGrass.texture, minWidth = terrainGrass.minWidth, maxWidth = terrainGrass.maxWidth,
-            minHeight = terrainGrass.minHeight, maxHeight = terrainGrass.maxHeight
-        });
+        return terrainGrassList.ConvertAll(terrainGrass => new DetailPrototype { prototypeTexture = terrainGrass.texture });
     }
 }
