@@ -21,6 +21,7 @@ public class GrassTests
         landscape = TestScene.CreateLandscape("Landscape", new Vector3(-50f, 0f, 200f), 1);
         terrain = landscape.GetComponentInChildren<Terrain>();
         tData = terrain.terrainData;
+        tData.SetDetailResolution(64, 16);
     }
 
     private static LBTerrainGrass NewGrass(GrassPlacingMode grassPlacingMode)

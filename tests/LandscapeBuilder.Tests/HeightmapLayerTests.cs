@@ -306,6 +306,19 @@ public class HeightmapLayerTests
         Assert.Equal(0.2f, tData.GetHeights(28, 5, 1, 1)[0, 0], 1e-4f);
     }
 
+    [Fact]
+    public void SmoothHeightmapFromLayers_NullLandscapeTerrainDataOrLayers_LeaveTheTerrainAsItWas()
+    {
+        LBLandscape landscape = TestScene.CreateLandscape("L", Vector3.zero, 2);
+        TerrainData tData = Spike(landscape);
+        LBLayer layer = Image(LayerType.ImageBase, Grey(4, 0.5f), 1f);
+        layer.detailSmoothRate = 0.1f;
+        Assert.Same(tData, LBLandscapeTerrain.SmoothHeightmapFromLayers(null, tData, Vector3.zero, new List<LBLayer> { layer }));
+        Assert.Null(LBLandscapeTerrain.SmoothHeightmapFromLayers(landscape, null, Vector3.zero, new List<LBLayer> { layer }));
+        Assert.Same(tData, LBLandscapeTerrain.SmoothHeightmapFromLayers(landscape, tData, Vector3.zero, null));
+        Assert.Equal(0.65f, tData.GetHeights(16, 16, 1, 1)[0, 0], 1e-4f);
+    }
+
     [Theory]
     [InlineData("disabled", false)]
     [InlineData("perlin", false)]

@@ -41,6 +41,17 @@ public class HeightmapModifierTests
         Assert.Equal(0.5f, At(tData, 3, 16), 1e-4f);
     }
 
+    // Unblended: every height inside the rectangle, its corner (25, 25) included, gets the full depth of the blended centre
+    [Fact]
+    public void CraterModifier_UnblendedEdges_SinksTheWholeRectangleToTheFullDepth()
+    {
+        TerrainData tData = FlatTerrain(0.5f);
+        LBLandscapeTerrain.CraterModifier(tData, 0.2f, false, Vector3.zero, selection, false);
+        Assert.Equal(0.5f - Mathf.Sin(2f / Mathf.PI) * 0.2f, At(tData, 8, 8), 1e-4f);
+        Assert.Equal(0.5f - Mathf.Sin(2f / Mathf.PI) * 0.2f, At(tData, 16, 16), 1e-4f);
+        Assert.Equal(0.5f, At(tData, 24, 16), 1e-4f);
+    }
+
     [Fact]
     public void NoiseModifier_AddsCentredNoiseInsideTheRectangle()
     {

@@ -238,6 +238,21 @@ public class MeshTests
     }
 
     [Fact]
+    public void PopulateTerrainWithMeshes_MeshWithoutAnAreaFilter_IsPlacedBesideOneWithAnAreaFilter()
+    {
+        LBLandscapeMesh fenced = NewMesh(50);
+        fenced.filterList.Add(new LBFilter { filterType = FilterType.Area, areaRect = new Rect(0f, 0f, 500f, 1000f) });
+        LBLandscapeMesh rocks = NewMesh(50);
+        rocks.filterList.Add(new LBFilter { filterType = FilterType.Proximity, layerMask = new LayerMask { value = 1 }, filterByTag = "Tower", minProximity = 300f });
+
+        LBLandscapeTerrain.PopulateTerrainWithMeshes(landscape, tData, terrain.transform, landscape.transform, new List<LBLandscapeMesh> { fenced, rocks }, Vector3.zero, landscape.size, Vector3.zero, false);
+
+        List<CombineInstance[]> meshes = landscape.GetComponentInChildren<LBTerrainMeshController>().combineInstanceArrayList;
+        Assert.Equal(50, meshes[1].Length);
+        Assert.Contains(meshes[1], instance => Position(instance).x > 530f);
+    }
+
+    [Fact]
     public void PopulateTerrainWithMeshes_DisabledAndPrefablessMeshes_PlaceNothing()
     {
         LBLandscapeMesh disabled = NewMesh(50);

@@ -174,6 +174,22 @@ public class TreeTests
         Assert.Equal(inRight, AnyTreeWithin(trees, 0.7f, 2f));
     }
 
+    // a NOT area, or one of two OR areas, off the terrain (landscape X 1500..1600) still lets the OR area X 0..300 have trees
+    [Theory]
+    [InlineData(FilterMode.NOT, true)]
+    [InlineData(FilterMode.OR, false)]
+    public void PopulateTerrainWithTrees_NotOrOrAreaOffTheTerrain_LeavesTheTreesToTheOtherFilters(FilterMode offTerrainMode, bool inRight)
+    {
+        LBTerrainTree tree = NewTree(TreePlacingMode.ConstantInfluence, 200);
+        tree.filterList.Add(new LBFilter { filterType = FilterType.Area, filterMode = offTerrainMode, areaRect = new Rect(1500f, 0f, 100f, 100f) });
+        tree.filterList.Add(new LBFilter { filterType = FilterType.Area, filterMode = FilterMode.OR, areaRect = new Rect(0f, 0f, 300f, 1000f) });
+
+        TreeInstance[] trees = Populate(tree);
+
+        Assert.True(AnyTreeWithin(trees, -1f, 0.3f));
+        Assert.Equal(inRight, AnyTreeWithin(trees, 0.7f, 2f));
+    }
+
     [Theory]
     [InlineData(FilterMode.AND, true, true, false)]
     [InlineData(FilterMode.NOT, true, false, true)]

@@ -386,7 +386,7 @@ public partial class LBLandscapeTerrain
 						}
 						
 						// Check if mesh is in allowed filtered area
-						if (createMesh && isAnyMeshUsingArea && landscapeMeshList[i].filterList != null)
+						if (createMesh && isAnyMeshUsingArea && LBFilter.Contains(landscapeMeshList[i].filterList, LBFilter.FilterType.Area))
 						{
 							if (landscapeMeshList[i].filterList.Count > 0)
 							{

@@ -291,7 +291,7 @@ public partial class LBLandscapeTerrain
                         coords = new Vector2(xPos, yPos);
                         if (selectionRect.Contains(coords))
                         {
-                            float distPercent = 0;
+                            float distPercent = 1;
                             if (blendEdges)
                             {
                                 // get how close to the selection rect the current position is

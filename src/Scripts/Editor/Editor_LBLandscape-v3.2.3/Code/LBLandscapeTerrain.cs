@@ -34,12 +34,15 @@ public partial class LBLandscapeTerrain
 
 		if (landscape == null) {
 			Debug.LogWarning ("LBLandscapeTerrain.SmoothHeightmapFromLayers - landscape cannot be null");
+			return tData;
 		}
 		else if (tData == null) {
 			Debug.LogWarning ("LBLandscapeTerrain.SmoothHeightmapFromLayers - terrain data cannot be null");
+			return tData;
 		}
 		else if (layersList == null) {
 			Debug.LogWarning ("LBLandscapeTerrain.SmoothHeightmapFromLayers - layersList cannot be null");
+			return tData;
 		}
         int type = -1;
         Rect terrainWorldRect = Rect.MinMaxRect(terrainWorldPosition.x, terrainWorldPosition.z, 

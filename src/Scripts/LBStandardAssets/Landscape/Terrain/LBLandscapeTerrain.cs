@@ -127,7 +127,7 @@ public partial class LBLandscapeTerrain
 						if (lbTerrainTreeList [i].filterList != null) {
 							foreach (LBFilter filter in lbTerrainTreeList[i].filterList) {
 								if (filter != null) {
-									if (filter.filterType == LBFilter.FilterType.Area) {
+									if (filter.filterType == LBFilter.FilterType.Area && filter.filterMode == LBFilter.FilterMode.AND) {
 										if (!filter.GetWorldSpaceAreaRect(landscapePosition).Overlaps(worldRect))
 											maxTrees [i] = 0;
 									}
@@ -386,8 +386,6 @@ public partial class LBLandscapeTerrain
 			LBTerrainGrass lbTerrainGrass;
 			float sides = tData.size.x;
 			float terrainHeight = tData.size.y;
-			float detailWidth = tData.detailWidth;
-			float detailHeight = tData.detailHeight;
 			Vector2 worldPosition2D = Vector2.zero;
 			bool createTreeCheck = true;
 			bool checkIfInside = false;
@@ -410,6 +408,8 @@ public partial class LBLandscapeTerrain
 			if (lbTerrainGrassList != null) {
 				tData.detailPrototypes = LBTerrainGrass.ToDetailPrototypeList (lbTerrainGrassList).ToArray ();
 				tData.SetDetailResolution (1024, 16);
+				float detailWidth = tData.detailWidth;
+				float detailHeight = tData.detailHeight;
 
 				bool anyGrassHaveTexFilter = false;
 				foreach (LBTerrainGrass terrainGrass in lbTerrainGrassList) {
