@@ -38,7 +38,7 @@ public class Example
             LBLandscapeTerrain.SmoothHeightmapFromLayers(landscape, terrain.terrainData, position, layers);
         }
         LBLandscapeTerrain.FixTerrainEdges(landscape, terrains);
-        Vector2 range = new Vector2(1f, 0f);
+        Vector2 range = new Vector2(float.MaxValue, 0f);
         foreach (Terrain terrain in terrains)
         {
             Vector2 terrainRange = LBLandscapeTerrain.GetTerrainHeightRange(terrain.terrainData, false);

@@ -363,7 +363,7 @@ public class LBIntegration : MonoBehaviour {
             {
                 mainCameraObj = Camera.main.gameObject;
             }
-            else
+            else if (FindObjectOfType<Camera>() != null)
             {
                 mainCameraObj = FindObjectOfType<Camera>().gameObject;
             }
@@ -809,6 +809,7 @@ public class LBIntegration : MonoBehaviour {
                                                        null,
                                                        foliageManagerInst,
                                                        new object[] { terrain });
+                        isUpdated = true;
                     }
                 }
             }
@@ -878,6 +879,7 @@ public class LBIntegration : MonoBehaviour {
                                                        null,
                                                        foliageManagerInst,
                                                        new object[] { landscapeLayerMask }); // Int32
+                        isUpdated = true;
 
                     }
                 }
@@ -2023,7 +2025,7 @@ public class LBIntegration : MonoBehaviour {
             }
 
             // find and delete AQUAS_LensEffects camera child
-            Component underWaterFX = cameraGameObj.GetComponentInChildren(lensEffectsType);
+            Component underWaterFX = lensEffectsType != null ? cameraGameObj.GetComponentInChildren(lensEffectsType) : null;
             if (underWaterFX != null)
             {
                 DestroyImmediate(underWaterFX.gameObject);
@@ -2121,21 +2123,21 @@ public class LBIntegration : MonoBehaviour {
             GameObject leftBorder = GameObject.CreatePrimitive(PrimitiveType.Cube);
             leftBorder.name = "Left Border";
             leftBorder.transform.localScale = new Vector3(waterSize.x, waterLevel, 0.1f);
-            leftBorder.transform.position = new Vector3(waterCentrePos.x, waterLevel - (waterLevel / 2), waterCentrePos.z + (waterSize.x / 2));
+            leftBorder.transform.position = new Vector3(waterCentrePos.x, waterLevel - (waterLevel / 2), waterCentrePos.z + (waterSize.y / 2));
 
             GameObject rightBorder = GameObject.CreatePrimitive(PrimitiveType.Cube);
             rightBorder.name = "Right Border";
             rightBorder.transform.localScale = new Vector3(waterSize.x, waterLevel, 0.1f);
-            rightBorder.transform.position = new Vector3(waterCentrePos.x, waterLevel - (waterLevel / 2), waterCentrePos.z - (waterSize.x / 2));
+            rightBorder.transform.position = new Vector3(waterCentrePos.x, waterLevel - (waterLevel / 2), waterCentrePos.z - (waterSize.y / 2));
 
             GameObject topBorder = GameObject.CreatePrimitive(PrimitiveType.Cube);
             topBorder.name = "Top Border";
-            topBorder.transform.localScale = new Vector3(0.1f, waterLevel, waterSize.x);
+            topBorder.transform.localScale = new Vector3(0.1f, waterLevel, waterSize.y);
             topBorder.transform.position = new Vector3(waterCentrePos.x + (waterSize.x / 2), waterLevel - (waterLevel / 2), waterCentrePos.z);
 
             GameObject bottomBorder = GameObject.CreatePrimitive(PrimitiveType.Cube);
             bottomBorder.name = "Bottom Border";
-            bottomBorder.transform.localScale = new Vector3(0.1f, waterLevel, waterSize.x);
+            bottomBorder.transform.localScale = new Vector3(0.1f, waterLevel, waterSize.y);
             bottomBorder.transform.position = new Vector3(waterCentrePos.x - (waterSize.x / 2), waterLevel - (waterLevel / 2), waterCentrePos.z);
 
             leftBorder.transform.SetParent(borders.transform);
@@ -2154,26 +2156,26 @@ public class LBIntegration : MonoBehaviour {
             if (leftBorder != null)
             {
                 leftBorder.transform.localScale = new Vector3(waterSize.x, waterLevel, 0.1f);
-                leftBorder.transform.position = new Vector3(waterCentrePos.x, waterLevel - (waterLevel / 2), waterCentrePos.z + (waterSize.x / 2));
+                leftBorder.transform.position = new Vector3(waterCentrePos.x, waterLevel - (waterLevel / 2), waterCentrePos.z + (waterSize.y / 2));
             }
 
             Transform rightBorder = borders.Find("Right Border");
             if (rightBorder != null)
             {
                 rightBorder.transform.localScale = new Vector3(waterSize.x, waterLevel, 0.1f);
-                rightBorder.transform.position = new Vector3(waterCentrePos.x, waterLevel - (waterLevel / 2), waterCentrePos.z - (waterSize.x / 2));
+                rightBorder.transform.position = new Vector3(waterCentrePos.x, waterLevel - (waterLevel / 2), waterCentrePos.z - (waterSize.y / 2));
             }
 
             Transform topBorder = borders.Find("Top Border");
             if (topBorder != null)
             {
-                topBorder.transform.localScale = new Vector3(0.1f, waterLevel, waterSize.x);
+                topBorder.transform.localScale = new Vector3(0.1f, waterLevel, waterSize.y);
                 topBorder.transform.position = new Vector3(waterCentrePos.x + (waterSize.x / 2), waterLevel - (waterLevel / 2), waterCentrePos.z);
             }
             Transform bottomBorder = borders.Find("Bottom Border");
             if (bottomBorder != null)
             {
-                bottomBorder.transform.localScale = new Vector3(0.1f, waterLevel, waterSize.x);
+                bottomBorder.transform.localScale = new Vector3(0.1f, waterLevel, waterSize.y);
                 bottomBorder.transform.position = new Vector3(waterCentrePos.x - (waterSize.x / 2), waterLevel - (waterLevel / 2), waterCentrePos.z);
             }
 
@@ -3582,7 +3584,7 @@ public class LBIntegration : MonoBehaviour {
         {
             Debug.LogWarning("LBIntegration.MegaSplatUpdateShaderSplat - terrain custom material cannot be null");
         }
-        if (!isMeshShader && (!landscape.terrainCustomMaterial.shader.name.Contains("MegaSplat")))
+        if (!isMeshShader && (landscape.terrainCustomMaterial == null || !landscape.terrainCustomMaterial.shader.name.Contains("MegaSplat")))
         {
             if (showErrors)
             {

@@ -142,6 +142,20 @@ public class GrassTests
         Assert.Equal(onUpper, HasGrass(layer, 0.55f, 1f));
     }
 
+    // a texture filter that every cell passes (NOT a texture missing from the terrain) before an AND area over the lower half
+    [Fact]
+    public void PopulateTerrainWithGrass_AndAreaAfterATextureFilter_KeepsTheGrassInTheArea()
+    {
+        LBTerrainGrass grass = NewGrass(GrassPlacingMode.ConstantInfluence);
+        grass.filterList.Add(new LBFilter { filterType = FilterType.Texture, filterMode = FilterMode.NOT, terrainTexture = new LBTerrainTexture { texture = new Texture2D(4, 4) } });
+        grass.filterList.Add(new LBFilter { filterType = FilterType.Area, filterMode = FilterMode.AND, areaRect = new Rect(0f, 0f, 50f, 100f) });
+
+        int[,] layer = Populate(grass);
+
+        Assert.True(HasGrass(layer, 0f, 0.45f));
+        Assert.False(HasGrass(layer, 0.55f, 1f));
+    }
+
     [Fact]
     public void PopulateTerrainWithGrass_DisabledAndMaplessGrass_AreLeftOut()
     {

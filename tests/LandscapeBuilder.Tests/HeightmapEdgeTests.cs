@@ -165,4 +165,20 @@ public class HeightmapEdgeTests
         Assert.False(stitch(terrain1, "RIGHT", terrains2, 0));
         Assert.False(stitch(terrain1, "RIGHT", terrains2, 101));
     }
+
+    // terrain2 starts 10 m up along Z, so terrain1's first corner has no neighbour: terrain2 is stitched by its own resolution
+    [Fact]
+    public void StitchTerrainEdge_NeighbourMissingTheFirstCorner_IsStitchedWhereItStarts()
+    {
+        LBLandscape landscape1 = TestScene.CreateLandscape("L1", Vector3.zero, 1);
+        LBLandscape landscape2 = TestScene.CreateLandscape("L2", new Vector3(100f, 0f, 10f), 1, clear: false);
+        Terrain terrain1 = Generate(landscape1, 0.2f)[0];
+        Terrain[] terrains2 = Generate(landscape2, 0.6f);
+
+        Assert.True(LBLandscapeTerrain.StitchTerrainEdge(landscape1, landscape2, terrain1, "RIGHT", new Rect(0f, 0f, 100f, 100f), terrains2, 20, 0.25f, false));
+
+        // terrain1's edge at z = 50 m meets terrain2's edge row 13 (z = 40.6 m in terrain2)
+        Assert.Equal(0.3f, Heights(terrain1)[16, 32], 1e-4f);
+        Assert.Equal(0.3f, Heights(terrains2[0])[13, 0], 1e-4f);
+    }
 }

@@ -197,6 +197,28 @@ public class HeightmapLayerTests
     public void HeightmapFromLayers_MapPathLayer_ChangesTheHeightsInsideThePathByItsMode(LBLayer.LayerTypeMode mode, float expectedInside)
     {
         LBLandscape landscape = TestScene.CreateLandscape("L", Vector3.zero, 2);
+        Generate(landscape, RampAndPath(mode));
+        Assert.Equal(expectedInside, HeightAt(landscape, 59.375f, 87.5f), 1e-4f);
+        Assert.Equal(expectedInside, HeightAt(landscape, 140.625f, 87.5f), 1e-4f);
+        Assert.Equal(0.375f, HeightAt(landscape, 59.375f, 150f), 1e-4f);
+        Assert.Equal(0.125f, HeightAt(landscape, 140.625f, 50f), 1e-4f);
+    }
+
+    // The same on one terrain 100 m wide and 200 m long: the flattened path keeps the base's 0.25 at its centre (z = 100)
+    [Fact]
+    public void HeightmapFromLayers_FlattenPathOnALongTerrain_TakesItsHeightAtThePath()
+    {
+        LBLandscape landscape = TestScene.CreateLandscape("L", Vector3.zero, 1);
+        landscape.size = new Vector2(100f, 200f);
+        TerrainData tData = landscape.GetComponentInChildren<Terrain>().terrainData;
+        tData.size = new Vector3(100f, 100f, 200f);
+        Generate(landscape, RampAndPath(LayerTypeMode.Flatten));
+        Assert.Equal(0.25f, tData.GetHeights(16, 16, 1, 1)[0, 0], 1e-4f);
+    }
+
+    // An image base rising along Z from 0 to 0.5, then a map path layer of the mode, 40 m wide along X at z = 100
+    static LBLayer[] RampAndPath(LayerTypeMode mode)
+    {
         float[] rows = new float[65];
         for (int k = 0; k < 65; k++) { rows[k] = k / 64f; }
         LBMapPath mapPath = new GameObject("Map Path").AddComponent<LBMapPath>();
@@ -209,11 +231,7 @@ public class HeightmapLayerTests
         pathLayer.mapPathHeightCurve = Constant(0.5f);
         pathLayer.minHeight = 0.1f;
         pathLayer.heightScale = 0.5f;
-        Generate(landscape, Image(LayerType.ImageBase, Grey(1, rows), 0.5f), pathLayer);
-        Assert.Equal(expectedInside, HeightAt(landscape, 59.375f, 87.5f), 1e-4f);
-        Assert.Equal(expectedInside, HeightAt(landscape, 140.625f, 87.5f), 1e-4f);
-        Assert.Equal(0.375f, HeightAt(landscape, 59.375f, 150f), 1e-4f);
-        Assert.Equal(0.125f, HeightAt(landscape, 140.625f, 50f), 1e-4f);
+        return new LBLayer[] { Image(LayerType.ImageBase, Grey(1, rows), 0.5f), pathLayer };
     }
 
     [Fact]

@@ -28,7 +28,7 @@ public class HeightmapModifierTests
         return image;
     }
 
-    // Blended edges: sin(2 / pi) x heightDelta at the centre, nothing at the rectangle's edge
+    // Blended edges: the full heightDelta at the centre, nothing at the rectangle's edge
     [Theory]
     [InlineData(false, -1f)]
     [InlineData(true, 1f)]
@@ -36,19 +36,19 @@ public class HeightmapModifierTests
     {
         TerrainData tData = FlatTerrain(0.5f);
         LBLandscapeTerrain.CraterModifier(tData, 0.2f, inverse, Vector3.zero, selection, true);
-        Assert.Equal(0.5f + sign * Mathf.Sin(2f / Mathf.PI) * 0.2f, At(tData, 16, 16), 1e-4f);
+        Assert.Equal(0.5f + sign * 0.2f, At(tData, 16, 16), 1e-4f);
         Assert.Equal(0.5f, At(tData, 8, 8), 1e-4f);
         Assert.Equal(0.5f, At(tData, 3, 16), 1e-4f);
     }
 
-    // Unblended: every height inside the rectangle, its corner (25, 25) included, gets the full depth of the blended centre
+    // Unblended: every height inside the rectangle, its corner (25, 25) included, gets the full depth heightDelta
     [Fact]
     public void CraterModifier_UnblendedEdges_SinksTheWholeRectangleToTheFullDepth()
     {
         TerrainData tData = FlatTerrain(0.5f);
         LBLandscapeTerrain.CraterModifier(tData, 0.2f, false, Vector3.zero, selection, false);
-        Assert.Equal(0.5f - Mathf.Sin(2f / Mathf.PI) * 0.2f, At(tData, 8, 8), 1e-4f);
-        Assert.Equal(0.5f - Mathf.Sin(2f / Mathf.PI) * 0.2f, At(tData, 16, 16), 1e-4f);
+        Assert.Equal(0.3f, At(tData, 8, 8), 1e-4f);
+        Assert.Equal(0.3f, At(tData, 16, 16), 1e-4f);
         Assert.Equal(0.5f, At(tData, 24, 16), 1e-4f);
     }
 

@@ -237,6 +237,20 @@ public class MeshTests
         Assert.Equal(onRight, Array.Exists(meshes, instance => Position(instance).x > 530f));
     }
 
+    // a texture filter that every place passes (NOT a texture missing from the terrain) before an AND area over the left half
+    [Fact]
+    public void PopulateTerrainWithMeshes_AndAreaAfterATextureFilter_KeepsTheMeshesInTheArea()
+    {
+        LBLandscapeMesh rocks = NewMesh(50);
+        rocks.filterList.Add(new LBFilter { filterType = FilterType.Texture, filterMode = FilterMode.NOT, terrainTexture = new LBTerrainTexture { texture = new Texture2D(4, 4) } });
+        rocks.filterList.Add(new LBFilter { filterType = FilterType.Area, filterMode = FilterMode.AND, areaRect = new Rect(0f, 0f, 500f, 1000f) });
+
+        CombineInstance[] meshes = Populate(rocks);
+
+        Assert.NotEmpty(meshes);
+        Assert.All(meshes, instance => Assert.InRange(Position(instance).x, 0f, 500f));
+    }
+
     [Fact]
     public void PopulateTerrainWithMeshes_MeshWithoutAnAreaFilter_IsPlacedBesideOneWithAnAreaFilter()
     {

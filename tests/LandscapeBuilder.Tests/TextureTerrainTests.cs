@@ -166,6 +166,20 @@ public class TextureTerrainTests
         }
     }
 
+    // heights outside every texture's range: no texture weighs there, so the alphamap holds 0 and no texture is found
+    [Fact]
+    public void TextureTerrain_NoTextureRuleMatches_LeavesZeroWeights()
+    {
+        TestScene.SetFlat(tData, 0.5f);
+        LBTerrainTexture low = NewTexture("Low", TexturingMode.Height);
+        low.maxHeight = 0.3f;
+
+        float[,,] alphamaps = Texture(low);
+
+        Assert.Equal(0f, alphamaps[16, 16, 0]);
+        Assert.Equal(string.Empty, NameAt(50f, 50f));
+    }
+
     [Fact]
     public void TextureTerrain_DisabledTexturesAndNoTerrainData_AreLeftOut()
     {
@@ -212,5 +226,9 @@ public class TextureTerrainTests
         Assert.False(LBLandscapeTerrain.IsTextureNameAtPosition(landscape, new Vector3(40f, 48f, 60f), "Sand", true, 1f, 0.5f, false));
         Assert.Equal(string.Empty, LBLandscapeTerrain.GetTextureNameAtPosition(landscape, new Vector3(140f, 50f, 60f), false, 0f, false));
         Assert.Equal(string.Empty, LBLandscapeTerrain.GetTextureNameAtPosition(null, Vector3.zero, false, 0f, false));
+        // raised 20 m: the terrain is 70 m high there in the world
+        terrain.transform.position = new Vector3(0f, 20f, 0f);
+        Assert.Equal("Sand", LBLandscapeTerrain.GetTextureNameAtPosition(landscape, new Vector3(40f, 70.5f, 60f), true, 1f, false));
+        Assert.True(LBLandscapeTerrain.IsTextureNameAtPosition(landscape, new Vector3(40f, 69.5f, 60f), "Sand", true, 1f, 0.5f, false));
     }
 }

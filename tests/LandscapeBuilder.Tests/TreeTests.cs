@@ -190,6 +190,20 @@ public class TreeTests
         Assert.Equal(inRight, AnyTreeWithin(trees, 0.7f, 2f));
     }
 
+    // a texture filter that every place passes (NOT a texture missing from the terrain) before an AND area X 0..300
+    [Fact]
+    public void PopulateTerrainWithTrees_AndAreaAfterATextureFilter_KeepsTheTreesInTheArea()
+    {
+        LBTerrainTree tree = NewTree(TreePlacingMode.ConstantInfluence, 200);
+        tree.filterList.Add(new LBFilter { filterType = FilterType.Texture, filterMode = FilterMode.NOT, terrainTexture = new LBTerrainTexture { texture = new Texture2D(4, 4) } });
+        tree.filterList.Add(new LBFilter { filterType = FilterType.Area, filterMode = FilterMode.AND, areaRect = new Rect(0f, 0f, 300f, 1000f) });
+
+        TreeInstance[] trees = Populate(tree);
+
+        Assert.True(AnyTreeWithin(trees, -1f, 0.3f));
+        Assert.False(AnyTreeWithin(trees, 0.3f, 2f));
+    }
+
     [Theory]
     [InlineData(FilterMode.AND, true, true, false)]
     [InlineData(FilterMode.NOT, true, false, true)]

@@ -414,7 +414,7 @@ public partial class LBLandscapeTerrain
 										{
 											if (isActiveInFilter)
 											{
-												if (lbFilter == landscapeMeshList[i].filterList[0])
+												if (lbFilter == landscapeMeshList[i].filterList.Find(f => f != null && f.filterType == LBFilter.FilterType.Area))
 												{
 													isAllCreateMesh = true;
 												}
@@ -634,7 +634,7 @@ public partial class LBLandscapeTerrain
 													}
 													else
 													{
-														posAfter = Vector3.ProjectOnPlane(Quaternion.Euler(landscapeMeshList[i].XRotation, landscapeMeshList[i].fixedYRotation, landscapeMeshList[i].ZRotation) * Vector3.forward, terrainPosition);
+														posAfter = Vector3.ProjectOnPlane(Quaternion.Euler(0f, landscapeMeshList[i].fixedYRotation, 0f) * Vector3.forward, terrainPosition);
 													}
 													
 													meshRotation.SetLookRotation(posAfter, terrainPosition);
@@ -809,7 +809,7 @@ public partial class LBLandscapeTerrain
 												}
 												else
 												{
-													posAfter = Vector3.ProjectOnPlane(Quaternion.Euler(landscapeMeshList[i].XRotation, landscapeMeshList[i].fixedYRotation, landscapeMeshList[i].ZRotation) * Vector3.forward, terrainPosition);
+													posAfter = Vector3.ProjectOnPlane(Quaternion.Euler(0f, landscapeMeshList[i].fixedYRotation, 0f) * Vector3.forward, terrainPosition);
 												}
 												
 												meshRotation.SetLookRotation(posAfter, terrainPosition);

@@ -777,7 +777,7 @@ public partial class LBLandscapeTerrain  {
 												
 												// terrain percent from path position to world position
 												flattenUVx = Mathf.InverseLerp( worldPosition.x, worldPosition.x + terrainSizeX, tempPosition.x );
-												flattenUVz = Mathf.InverseLerp( worldPosition.z, worldPosition.z + terrainSizeX, tempPosition.z );
+												flattenUVz = Mathf.InverseLerp( worldPosition.z, worldPosition.z + tData.size.z, tempPosition.z );
 
 													pathHeight = tData.GetInterpolatedHeight( flattenUVx, flattenUVz ) / terrainSizeY;
 											

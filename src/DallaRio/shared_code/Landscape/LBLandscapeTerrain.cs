@@ -155,6 +155,7 @@ public partial class LBLandscapeTerrain {
 									}
 									
 									l2Heights = stitchToTerrains[l2StitchIndex].terrainData.GetHeights(0, 0, stitchToTerrains[l2StitchIndex].terrainData.heightmapResolution, stitchToTerrains[l2StitchIndex].terrainData.heightmapResolution);
+									l2hRes = stitchToTerrains[l2StitchIndex].terrainData.heightmapResolution;
 									
 									// Update the neighbour references of the terrains
 									if (SetNeighbours) {
@@ -184,7 +185,7 @@ public partial class LBLandscapeTerrain {
 						
 					} else {
 						
-						for (x=l1hRes-1; x>l1hRes-StitchEdgeDistance; x--) {
+						for (x=l1hRes-1; x>l1hRes-1-StitchEdgeDistance; x--) {
 
 							// define t1 point and world pos
 							l1Height = l1Heights[y,x];
@@ -249,6 +250,7 @@ public partial class LBLandscapeTerrain {
 									}
 									
 									l2Heights = stitchToTerrains[l2StitchIndex].terrainData.GetHeights(0, 0, stitchToTerrains[l2StitchIndex].terrainData.heightmapResolution, stitchToTerrains[l2StitchIndex].terrainData.heightmapResolution);
+									l2hRes = stitchToTerrains[l2StitchIndex].terrainData.heightmapResolution;
 									
 									// Update the neighbour references of the terrains
 									if (SetNeighbours) {
@@ -356,6 +358,7 @@ public partial class LBLandscapeTerrain {
 									}
 									
 									l2Heights = stitchToTerrains[l2StitchIndex].terrainData.GetHeights(0, 0, stitchToTerrains[l2StitchIndex].terrainData.heightmapResolution, stitchToTerrains[l2StitchIndex].terrainData.heightmapResolution);
+									l2hRes = stitchToTerrains[l2StitchIndex].terrainData.heightmapResolution;
 									
 									// Update the neighbour references of the terrains
 									if (SetNeighbours) {
@@ -382,7 +385,7 @@ public partial class LBLandscapeTerrain {
 						
 					} else {
 						
-						for (y=l1hRes-1; y>l1hRes-StitchEdgeDistance; y--) {
+						for (y=l1hRes-1; y>l1hRes-1-StitchEdgeDistance; y--) {
 							
 							l1Height = l1Heights[y,x];
 							
@@ -447,6 +450,7 @@ public partial class LBLandscapeTerrain {
 									}
 									
 									l2Heights = stitchToTerrains[l2StitchIndex].terrainData.GetHeights(0, 0, stitchToTerrains[l2StitchIndex].terrainData.heightmapResolution, stitchToTerrains[l2StitchIndex].terrainData.heightmapResolution);
+									l2hRes = stitchToTerrains[l2StitchIndex].terrainData.heightmapResolution;
 									
 									// Update the neighbour references of the terrains
 									if (SetNeighbours) {

@@ -58,7 +58,7 @@ public partial class LBLandscapeTerrain
     {
         if (tData != null)
         {
-            if (interpolationSmoothing != 0)
+            if (interpolationSmoothing != 0 && image != null)
             {
                 originalHeightMapResolution = tData.heightmapResolution;
 
@@ -98,7 +98,7 @@ public partial class LBLandscapeTerrain
                 Debug.LogError("Heightmap could not be generated because the given image is null");
             }
 
-            if (interpolationSmoothing != 0)
+            if (interpolationSmoothing != 0 && image != null)
             { 
                 tData = AdjustHeightmapResolution( tData, originalHeightMapResolution);
             }
@@ -301,8 +301,8 @@ public partial class LBLandscapeTerrain
                             }
                             
                             if(inverse) { 
-                                heights[y, x] += Mathf.Sin(distPercent*2/Mathf.PI)*heightDelta;}
-                            else { heights[y, x] -= Mathf.Sin(distPercent * 2 / Mathf.PI)*heightDelta; }
+                                heights[y, x] += Mathf.Sin(distPercent*Mathf.PI/2)*heightDelta;}
+                            else { heights[y, x] -= Mathf.Sin(distPercent * Mathf.PI / 2)*heightDelta; }
                         }                        
                     }
                 }
@@ -625,7 +625,8 @@ public partial class LBLandscapeTerrain
                             {
                                 heightSum = (pixelHeight * heightScale) + noiseVal;
                                 //distortion happens before the blend, so blends with other old terrain (in contrast to perlin modifier)
-                                heightSum = curveModifier.Evaluate(heightSum / (heightScale* lbModifierImage.ImageGrayscaleMinMax.y)) * heightScale * lbModifierImage.ImageGrayscaleMinMax.y;
+                                float imageGrayscaleMax = lbModifierImage != null ? lbModifierImage.ImageGrayscaleMinMax.y : 1f;
+                                heightSum = curveModifier.Evaluate(heightSum / (heightScale* imageGrayscaleMax)) * heightScale * imageGrayscaleMax;
                                 heightSum = heights[y, x] + heightSum;
                             }
                             else if (modifierMode == (int)LBModifierImageOperations.LBModifierImageMethod.Subtract)

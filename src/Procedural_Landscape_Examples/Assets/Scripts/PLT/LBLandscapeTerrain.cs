@@ -411,7 +411,7 @@ public partial class LBLandscapeTerrain
                         normFactor = blendWeights.Sum();
                         for (int texLayerIndex = 0; texLayerIndex < texLayerCount; texLayerIndex++)
                         {
-                            splatmapData[x, y, texLayerIndex] = blendWeights[texLayerIndex] / normFactor;
+                            splatmapData[x, y, texLayerIndex] = normFactor > 0f ? blendWeights[texLayerIndex] / normFactor : 0f;
                         }
                     }
                 }
@@ -563,7 +563,7 @@ public partial class LBLandscapeTerrain
                             if (isCheckHeight)
                             {
                                 float relativeTerrainHeight = tData.GetInterpolatedHeight(normalizedX, normalizedZ);
-                                if (relativeTerrainHeight < locationWorldPos.y - heightTolerance || relativeTerrainHeight > locationWorldPos.y + heightTolerance)
+                                if (relativeTerrainHeight < locationWorldPos.y - tPos.y - heightTolerance || relativeTerrainHeight > locationWorldPos.y - tPos.y + heightTolerance)
                                 {
                                     // invalid height - abort this check
                                     break;
@@ -668,7 +668,7 @@ public partial class LBLandscapeTerrain
                             if (isCheckHeight)
                             {
                                 float relativeTerrainHeight = tData.GetInterpolatedHeight(normalizedX, normalizedZ);
-                                if (relativeTerrainHeight < locationWorldPos.y - heightTolerance || relativeTerrainHeight > locationWorldPos.y + heightTolerance)
+                                if (relativeTerrainHeight < locationWorldPos.y - tPos.y - heightTolerance || relativeTerrainHeight > locationWorldPos.y - tPos.y + heightTolerance)
                                 {
                                     // invalid height - abort this check
                                     break;

@@ -713,8 +713,7 @@ public partial class LBLandscapeTerrain
 				Debug.LogError ("StitchLandscapes - no terrains are children of the " + landscape1.gameObject.name + " gameobject");
 			} else if (terrain1Array.Length == 0) {
 				Debug.LogError ("StitchLandscapes - no terrains are children of the " + landscape1.gameObject.name + " gameobject");
-			}
-			if (terrain2Array == null) {
+			} else if (terrain2Array == null) {
 				Debug.LogError ("StitchLandscapes - no terrains are children of the " + landscape2.gameObject.name + " gameobject");
 			} else if (terrain2Array.Length == 0) {
 				Debug.LogError ("StitchLandscapes - no terrains are children of the " + landscape2.gameObject.name + " gameobject");

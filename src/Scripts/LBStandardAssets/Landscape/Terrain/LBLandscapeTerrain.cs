@@ -241,7 +241,7 @@ public partial class LBLandscapeTerrain
 
 											if (filter.filterMode == LBFilter.FilterMode.AND) {
 												if (checkIfInside) {
-													if (filter == lbTerrainTreeList [detailIndex].filterList [0])
+													if (filter == lbTerrainTreeList [detailIndex].filterList.Find (f => f != null && f.filterType == LBFilter.FilterType.Area))
 														createTreeCheck = true;
 													else if (!createTreeCheck)
 													// It is not the first allowed area filter and not in any other allowed area, so don't populate, as it will be cut off
@@ -602,7 +602,7 @@ public partial class LBLandscapeTerrain
 
 											if (filter.filterMode == LBFilter.FilterMode.AND) {
 												if (checkIfInside) {
-													if (filter == lbTerrainGrass.filterList [0])
+													if (filter == lbTerrainGrass.filterList.Find (f => f != null && f.filterType == LBFilter.FilterType.Area))
 														createTreeCheck = true;
 													else if (!createTreeCheck)
 													// It is not the first allowed area filter and not in any other allowed area, so don't populate, as it will be cut off
