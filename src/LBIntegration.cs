@@ -247,15 +247,15 @@ public class LBIntegration : MonoBehaviour {
     public static bool IsuNatureInstalled(bool showErrors)
     {
         bool isInstalled = false;
-        Type UNTerrainType = null;
+        Type UNSettingsType = null;
         try
         {
-            UNTerrainType = Type.GetType("uNature.Core.Settings.UNSettings, Assembly-CSharp, Version=0.0.0.0, Culture=neutral, PublicKeyToken=null", true, true);
-            if (UNTerrainType != null)
+            UNSettingsType = Type.GetType("uNature.Core.Settings.UNSettings, Assembly-CSharp, Version=0.0.0.0, Culture=neutral, PublicKeyToken=null", true, true);
+            if (UNSettingsType != null)
             {
                 isInstalled = true; // will return true for both 1.0 and 2.0
             }
-            UNTerrainType = null;
+            UNSettingsType = null;
             return isInstalled;
         }
         catch
@@ -1412,7 +1412,7 @@ public class LBIntegration : MonoBehaviour {
             Type aquasType = Type.GetType("AQUAS_Camera, Assembly-CSharp, Version=0.0.0.0, Culture=neutral, PublicKeyToken=null", true, true);
             if (aquasType != null)
             {
-                Component aquasCam = (Component)gameObj.GetComponent(aquasType);
+                Component aquasCam = gameObj.GetComponent(aquasType);
                 if (aquasCam == null)
                 {
                     gameObj.AddComponent(aquasType);
@@ -1446,7 +1446,7 @@ public class LBIntegration : MonoBehaviour {
         Type aquasType = Type.GetType("AQUAS_Camera, Assembly-CSharp, Version=0.0.0.0, Culture=neutral, PublicKeyToken=null", true, true);
         if (aquasType != null)
         {
-            Component aquasCam = (Component)gameObj.GetComponent(aquasType);
+            Component aquasCam = gameObj.GetComponent(aquasType);
             if (aquasCam != null)
             {
                 DestroyImmediate(aquasCam);
@@ -1892,7 +1892,7 @@ public class LBIntegration : MonoBehaviour {
                     Transform underWaterFX = null;
                     if (cameraGameObj.GetComponentInChildren(lensEffectsType) == null)
                     {
-                        underWaterFX = (Transform)Instantiate(underWaterFXPrefab); // instance - need for clean-up
+                        underWaterFX = Instantiate(underWaterFXPrefab); // instance - need for clean-up
                         if (underWaterFX == null)
                         {
                             Debug.LogWarning("LBIntegration.AQUASEnableUnderwaterFX - could not instantiate prefab: " + underWaterFXPrefab.name);
@@ -2032,7 +2032,7 @@ public class LBIntegration : MonoBehaviour {
             }
 
             // Audio source
-            audioSource = (AudioSource)cameraGameObj.GetComponent<AudioSource>();
+            audioSource = cameraGameObj.GetComponent<AudioSource>();
             if (audioSource != null)
             {
                 audioSource.enabled = false;
@@ -2600,11 +2600,11 @@ public class LBIntegration : MonoBehaviour {
                                                                                        new object[] { vctTransform });
 
                                         float distStart = 5f;
-                                        float mibBias = 0f;
+                                        float mipBias = 0f;
                                         if (landscape.rtpUseTessellation)
                                         {
                                             distStart = 50f;
-                                            mibBias = -0.5f;
+                                            mipBias = -0.5f;
                                         }
                                         reliefTerrainGlobalSettingsHolder.InvokeMember("distance_start",
                                                                                        BindingFlags.SetField,
@@ -2615,7 +2615,7 @@ public class LBIntegration : MonoBehaviour {
                                                                                        BindingFlags.SetField,
                                                                                        null,
                                                                                        globalTextureSettings,
-                                                                                       new object[] { mibBias });
+                                                                                       new object[] { mipBias });
                                         // Bump Maps 
                                         for (int tt = 0; tt < textureCount; tt++)
                                         {
@@ -3816,11 +3816,11 @@ public class LBIntegration : MonoBehaviour {
             flags = BindingFlags.Public | BindingFlags.Instance;
         }
 
-        PropertyInfo[] fiA = t.GetProperties(flags);
+        PropertyInfo[] piA = t.GetProperties(flags);
 
-        foreach (PropertyInfo fi in fiA)
+        foreach (PropertyInfo pi in piA)
         {
-            Debug.Log("LBIntegration: Type: " + t.Name + " property: " + fi.Name + " proptype: " + fi.PropertyType.Name);
+            Debug.Log("LBIntegration: Type: " + t.Name + " property: " + pi.Name + " proptype: " + pi.PropertyType.Name);
         }
 
     }
