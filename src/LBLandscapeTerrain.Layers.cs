@@ -33,10 +33,10 @@ public partial class LBLandscapeTerrain  {
 
 				LBMapPoint mapPosition;
 				float mapToleranceCheck = 0;
-				float landscapeRangeZMin = ( worldPosition.x - landscapePosition.x ) / landscapeSize.x;
-				float landscapeRangeZMax = landscapeRangeZMin + tData.size.x / landscapeSize.x;
-				float landscapeRangeXMin = ( worldPosition.z - landscapePosition.z ) / landscapeSize.y;
-				float landscapeRangeXMax = landscapeRangeXMin + tData.size.z / landscapeSize.y;
+				float landscapeRangeXMin = ( worldPosition.x - landscapePosition.x ) / landscapeSize.x;
+				float landscapeRangeXMax = landscapeRangeXMin + tData.size.x / landscapeSize.x;
+				float landscapeRangeZMin = ( worldPosition.z - landscapePosition.z ) / landscapeSize.y;
+				float landscapeRangeZMax = landscapeRangeZMin + tData.size.z / landscapeSize.y;
 				float terrainPercentX = 0;
 				float terrainPercentZ = 0;
 				Vector3 tempPosition = Vector3.zero;
@@ -80,7 +80,7 @@ public partial class LBLandscapeTerrain  {
 				float flattenDistance = 0f;
 				Vector3 flattenPointLeft = Vector3.zero;
 				Vector3 flattenPointRight = Vector3.zero;
-				float flattenStartToEndPercL = 0;
+				float flattenStartToEndPercX = 0;
 				float flattenStartToEndPercZ = 0;
 				float flattenUVx = 0f;
 				float flattenUVz = 0f;
@@ -103,7 +103,7 @@ public partial class LBLandscapeTerrain  {
 								
 							} else {
 
-							if ( layerTypeInt == 3 || layerTypeInt == 7 ){
+							if ( layerTypeInt == (int)LBLayer.LayerType.PerlinDetail || layerTypeInt == (int)LBLayer.LayerType.ImageDetail ){
 									if ( layer.filters != null ){
 										for ( int j = 0; j < layer.filters.Count; j ++ ){
 											if ( layer.filters[j].type == LBLayerFilter.LayerFilterType.Inclination ){
@@ -115,7 +115,7 @@ public partial class LBLandscapeTerrain  {
 							}
 
 							// divide noise base heights by downscaling
-							if ( layerTypeInt == 3 ){
+							if ( layerTypeInt == (int)LBLayer.LayerType.PerlinDetail ){
 								downscaling = layer.downscaling;
 							} else {
 								downscaling = 1f;
@@ -166,12 +166,12 @@ public partial class LBLandscapeTerrain  {
 											}
 										}
 
-										if ( layerTypeInt == 1 ){ // ADDITIVE
+										if ( layerTypeInt == (int)LBLayer.LayerType.PerlinAdditive ){ // ADDITIVE
 											heightSum = layer.additiveCurve.Evaluate( heightSum ) * layer.additiveAmount;
-										} else if ( layerTypeInt == 2 ){ // SUBTRACTIVE
+										} else if ( layerTypeInt == (int)LBLayer.LayerType.PerlinSubtractive ){ // SUBTRACTIVE
 											heightSum = layer.subtractiveCurve.Evaluate( heightSum ) * layer.subtractiveAmount;
 										}
-										if ( layerTypeInt == 3 ){ // CONVEX/CONCAVE
+										if ( layerTypeInt == (int)LBLayer.LayerType.PerlinDetail ){ // CONVEX/CONCAVE
 											heightSum *= layer.heightScale / downscaling;
 										} else { // DEFAULT
 											heightSum *= layer.heightScale;
@@ -204,7 +204,7 @@ public partial class LBLandscapeTerrain  {
 
 																terrainPercentZ = (float)z/((float)heightmapResolution-1);
 																terrainPercentX = (float)x/((float)heightmapResolution-1);
-																mapPosition = newMap.GetMapPositionFromTerrainPosition ( terrainPercentZ, terrainPercentX, landscapeRangeZMin, landscapeRangeZMax, landscapeRangeXMin, landscapeRangeXMax );
+																mapPosition = newMap.GetMapPositionFromTerrainPosition ( terrainPercentZ, terrainPercentX, landscapeRangeXMin, landscapeRangeXMax, landscapeRangeZMin, landscapeRangeZMax );
 																mapToleranceCheck = newMap.GetPixelColourVariationNormalised( mapPosition.x, mapPosition.y, Color.clear );
 																
 																if ( mapToleranceCheck > 0.001f ){
@@ -230,7 +230,7 @@ public partial class LBLandscapeTerrain  {
 		
 										}
 		
-										if ( layerTypeInt == 1 || layerTypeInt == 2 ){ // additive / subtractive
+										if ( layerTypeInt == (int)LBLayer.LayerType.PerlinAdditive || layerTypeInt == (int)LBLayer.LayerType.PerlinSubtractive ){ // additive / subtractive
 
 
 
@@ -270,7 +270,7 @@ public partial class LBLandscapeTerrain  {
 
 
 										}
-										if ( layerTypeInt == 2 ){
+										if ( layerTypeInt == (int)LBLayer.LayerType.PerlinSubtractive ){
 											heights[ z, x ] -= heightSum;
 										} else {
 											heights[ z, x ] += heightSum;
@@ -343,17 +343,17 @@ public partial class LBLandscapeTerrain  {
 
 
 
-											if ( layerTypeInt == 5 ){ // ADDITIVE
+											if ( layerTypeInt == (int)LBLayer.LayerType.ImageAdditive ){ // ADDITIVE
 												
 												heightSum = layer.additiveCurve.Evaluate( heightSum ) * layer.additiveAmount;
-											} else if ( layerTypeInt == 6 ){ // SUBTRACTIVE
+											} else if ( layerTypeInt == (int)LBLayer.LayerType.ImageSubtractive ){ // SUBTRACTIVE
 												heightSum = layer.subtractiveCurve.Evaluate( heightSum ) * layer.subtractiveAmount;
 											}
 
 											
 											
 											// FILTERS
-											if ( layerTypeInt == 7 ){
+											if ( layerTypeInt == (int)LBLayer.LayerType.ImageDetail ){
 												if ( layer.filters != null ){ 
 
 			
@@ -378,7 +378,7 @@ public partial class LBLandscapeTerrain  {
 
 																	terrainPercentZ = (float)z/((float)heightmapResolution-1);
 																	terrainPercentX = (float)x/((float)heightmapResolution-1);
-																	mapPosition = newMap.GetMapPositionFromTerrainPosition ( terrainPercentZ, terrainPercentX, landscapeRangeZMin, landscapeRangeZMax, landscapeRangeXMin, landscapeRangeXMax );
+																	mapPosition = newMap.GetMapPositionFromTerrainPosition ( terrainPercentZ, terrainPercentX, landscapeRangeXMin, landscapeRangeXMax, landscapeRangeZMin, landscapeRangeZMax );
 																	
 																	if ( newMap.IsMapPixelMatchToMapColour ( mapPosition.x, mapPosition.y, false, true ) == false ){
 																		heightSum = 0;
@@ -401,7 +401,7 @@ public partial class LBLandscapeTerrain  {
 											}
 
 
-											if ( layerTypeInt == 5 || layerTypeInt == 6 ){ // additive / subtractive
+											if ( layerTypeInt == (int)LBLayer.LayerType.ImageAdditive || layerTypeInt == (int)LBLayer.LayerType.ImageSubtractive ){ // additive / subtractive
 
 												// desert island
 												if ( layer.removeBaseNoise == true ){													
@@ -436,7 +436,7 @@ public partial class LBLandscapeTerrain  {
 												}
 
 											}
-											if ( layerTypeInt == 6 ){
+											if ( layerTypeInt == (int)LBLayer.LayerType.ImageSubtractive ){
 												heights[ z, x ] -= heightSum;
 											} else {
 												heights[ z, x ] += heightSum;
@@ -462,7 +462,7 @@ public partial class LBLandscapeTerrain  {
 
 
 									if ( originalHeightMapResolution == 129 ){
-										if ( (int)layer.interpolationSmoothing == 2 ){
+										if ( layer.interpolationSmoothing == 2 ){
 											heightmapResolution = 129;
 										}
 									}
@@ -478,7 +478,7 @@ public partial class LBLandscapeTerrain  {
 									heightmapResolution = originalHeightMapResolution;
 								}
 								
-						} else if ( layerTypeInt == 20 ) { // PATH LAYERS
+						} else if ( layerTypeInt == (int)LBLayer.LayerType.MapPath ) { // PATH LAYERS
 
 							tempPosition.y = 0;
 
@@ -686,20 +686,20 @@ public partial class LBLandscapeTerrain  {
 												if ( checkIfBlendingStartFinish == true ){
 
 													
-													blendEdgeDistanceStart = LBMap.SquareDistanceToSide ( pathLeftEdgeFinishPoint, pathRightEdgeFinishPoint, tempPosition );
-													blendEdgeDistanceEnd = LBMap.SquareDistanceToSide ( pathLeftEdgeStartPoint, pathRightEdgeStartPoint, tempPosition );
+													blendEdgeDistanceEnd = LBMap.SquareDistanceToSide ( pathLeftEdgeFinishPoint, pathRightEdgeFinishPoint, tempPosition );
+													blendEdgeDistanceStart = LBMap.SquareDistanceToSide ( pathLeftEdgeStartPoint, pathRightEdgeStartPoint, tempPosition );
 													
-													if ( layer.lbPath.blendStart == true && blendEdgeDistanceEnd <= squareEdgeBlendWidth ){
+													if ( layer.lbPath.blendStart == true && blendEdgeDistanceStart <= squareEdgeBlendWidth ){
 														
-														widthBlendAmount = Mathf.Lerp( 0f, squareEdgeBlendAmount, blendEdgeDistanceEnd / squareEdgeBlendWidth );
+														widthBlendAmount = Mathf.Lerp( 0f, squareEdgeBlendAmount, blendEdgeDistanceStart / squareEdgeBlendWidth );
 
 														if ( widthBlendAmount < squareEdgeBlendAmount ){
 															squareEdgeBlendAmount = widthBlendAmount;
 														}
 														
 													}
-													if ( layer.lbPath.blendEnd == true && blendEdgeDistanceStart <= squareEdgeBlendWidth ){
-														widthBlendAmount = Mathf.Lerp( 0f, squareEdgeBlendAmount, blendEdgeDistanceStart / squareEdgeBlendWidth );
+													if ( layer.lbPath.blendEnd == true && blendEdgeDistanceEnd <= squareEdgeBlendWidth ){
+														widthBlendAmount = Mathf.Lerp( 0f, squareEdgeBlendAmount, blendEdgeDistanceEnd / squareEdgeBlendWidth );
 														
 														if ( widthBlendAmount < squareEdgeBlendAmount ){
 															squareEdgeBlendAmount = widthBlendAmount;
@@ -763,11 +763,11 @@ public partial class LBLandscapeTerrain  {
 												
 												
 												
-												flattenStartToEndPercL = Mathf.InverseLerp( flattenPointLeft.x, flattenPointRight.x, tempPosition.x );
+												flattenStartToEndPercX = Mathf.InverseLerp( flattenPointLeft.x, flattenPointRight.x, tempPosition.x );
 												flattenStartToEndPercZ = Mathf.InverseLerp( flattenPointLeft.z, flattenPointRight.z, tempPosition.z );
 												
 												// get interpolated point between two side on spline
-												tempPosition.x = Mathf.Lerp( flattenSideStart.x, flattenSideEnd.x, flattenStartToEndPercL );
+												tempPosition.x = Mathf.Lerp( flattenSideStart.x, flattenSideEnd.x, flattenStartToEndPercX );
 												tempPosition.z = Mathf.Lerp( flattenSideStart.z, flattenSideEnd.z, flattenStartToEndPercZ );
 												
 												

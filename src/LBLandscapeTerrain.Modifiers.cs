@@ -18,8 +18,8 @@ public partial class LBLandscapeTerrain
             {
                 for (int x = 0; x < heightmapResolution; x++)
                 {
-                    xPos = (tData.heightmapScale.x * (float)x) + (float)worldPosition.x - noiseOffset.x;
-                    yPos = (tData.heightmapScale.z * (float)y) + (float)worldPosition.z - noiseOffset.y;
+                    xPos = (tData.heightmapScale.x * (float)x) + worldPosition.x - noiseOffset.x;
+                    yPos = (tData.heightmapScale.z * (float)y) + worldPosition.z - noiseOffset.y;
 
                     if (!Mathf.Approximately(warpFactor, 0))
                     {
@@ -80,8 +80,8 @@ public partial class LBLandscapeTerrain
                 {
                     for (int x = 0; x < heightmapResolution; x++)
                     {
-                        xPos = (tData.heightmapScale.x * (float)x) + (float)worldPosition.x - landscapePosition.x;
-                        yPos = (tData.heightmapScale.z * (float)y) + (float)worldPosition.z - landscapePosition.z;
+                        xPos = (tData.heightmapScale.x * (float)x) + worldPosition.x - landscapePosition.x;
+                        yPos = (tData.heightmapScale.z * (float)y) + worldPosition.z - landscapePosition.z;
                         Vector2 normalizedPos = new Vector2(xPos / landscapeSize.x * (image.width - 1), yPos / landscapeSize.y * (image.height - 1));
                         int a = Mathf.Clamp(Mathf.RoundToInt(normalizedPos.x), 0, image.width - 1);
                         int b = Mathf.Clamp(Mathf.RoundToInt(normalizedPos.y), 0, image.height - 1);
@@ -128,8 +128,8 @@ public partial class LBLandscapeTerrain
                 {
                     for (int x = 0; x < heightmapResolution; x++)
                     {
-                        coords.x = (tData.heightmapScale.x * (float)x) + (float)worldPosition.x;
-                        coords.y = (tData.heightmapScale.z * (float)y) + (float)worldPosition.z;
+                        coords.x = (tData.heightmapScale.x * (float)x) + worldPosition.x;
+                        coords.y = (tData.heightmapScale.z * (float)y) + worldPosition.z;
 
                         if (!Mathf.Approximately(maskWarpAmount, 0))
                         {
@@ -285,8 +285,8 @@ public partial class LBLandscapeTerrain
                 {
                     for (int x = 0; x < heightmapResolution; x++)
                     {
-                        xPos = (tData.heightmapScale.x * (float)x) + (float)worldPosition.x;
-                        yPos = (tData.heightmapScale.z * (float)y) + (float)worldPosition.z;
+                        xPos = (tData.heightmapScale.x * (float)x) + worldPosition.x;
+                        yPos = (tData.heightmapScale.z * (float)y) + worldPosition.z;
 
                         coords = new Vector2(xPos, yPos);
                         if (selectionRect.Contains(coords))
@@ -329,8 +329,8 @@ public partial class LBLandscapeTerrain
                 {
                     for (int x = 0; x < heightmapResolution; x++)
                     {
-                        xPos = (tData.heightmapScale.x * (float)x) + (float)worldPosition.x;
-                        yPos = (tData.heightmapScale.z * (float)y) + (float)worldPosition.z;
+                        xPos = (tData.heightmapScale.x * (float)x) + worldPosition.x;
+                        yPos = (tData.heightmapScale.z * (float)y) + worldPosition.z;
 
                         coords = new Vector2(xPos, yPos);
                         if (selectionRect.Contains(coords))
@@ -378,8 +378,8 @@ public partial class LBLandscapeTerrain
                 {
                     for (int x = 0; x < heightmapResolution; x++)
                     {
-                        xPos = (tData.heightmapScale.x * (float)x) + (float)worldPosition.x;
-                        yPos = (tData.heightmapScale.z * (float)y) + (float)worldPosition.z;
+                        xPos = (tData.heightmapScale.x * (float)x) + worldPosition.x;
+                        yPos = (tData.heightmapScale.z * (float)y) + worldPosition.z;
 
                         coords = new Vector2(xPos, yPos);
                         if (selectionRect.Contains(coords))
@@ -392,8 +392,8 @@ public partial class LBLandscapeTerrain
                                 distPercent = (Mathf.Clamp((distToCenter / (selectionRect.width * 0.5f)), 0.5f, 1f) - 0.5f) * 2;                                
                             }
 
-                            xPos = ((tData.heightmapScale.x * (float)x) + (float)worldPosition.x - worldPosition.x) / tSizeX;
-                            yPos = ((tData.heightmapScale.z * (float)y) + (float)worldPosition.z - worldPosition.z) / tSizeX;
+                            xPos = ((tData.heightmapScale.x * (float)x) + worldPosition.x - worldPosition.x) / tSizeX;
+                            yPos = ((tData.heightmapScale.z * (float)y) + worldPosition.z - worldPosition.z) / tSizeX;
 
                             angle = tData.GetSteepness(xPos, yPos)/90;
                             height = tData.GetInterpolatedHeight(xPos, yPos)/tSizeY;
@@ -444,8 +444,8 @@ public partial class LBLandscapeTerrain
                 {
                     for (int x = 0; x < heightmapResolution; x++)
                     {
-                        xPos = (tData.heightmapScale.x * (float)x) + (float)worldPosition.x;
-                        yPos = (tData.heightmapScale.z * (float)y) + (float)worldPosition.z;
+                        xPos = (tData.heightmapScale.x * (float)x) + worldPosition.x;
+                        yPos = (tData.heightmapScale.z * (float)y) + worldPosition.z;
 
                         coords = new Vector2(xPos, yPos);
                         if (selectionRect.Contains(coords))
@@ -489,8 +489,8 @@ public partial class LBLandscapeTerrain
                 {
                     for (int x = 0; x < heightmapResolution; x++)
                     {
-                        xPos = (tData.heightmapScale.x * (float)x) + (float)worldPosition.x;
-                        yPos = (tData.heightmapScale.z * (float)y) + (float)worldPosition.z;
+                        xPos = (tData.heightmapScale.x * (float)x) + worldPosition.x;
+                        yPos = (tData.heightmapScale.z * (float)y) + worldPosition.z;
 
                         coords = new Vector2(xPos, yPos);
                         if (selectionRect.Contains(coords))
@@ -504,8 +504,8 @@ public partial class LBLandscapeTerrain
                                 distPercent = Mathf.Clamp01(distPercent / blendEdgesRate);
                             }
 
-                            xPos = ((tData.heightmapScale.x * (float)x) + (float)worldPosition.x - noiseOffset.x);
-                            yPos = ((tData.heightmapScale.z * (float)y) + (float)worldPosition.z - noiseOffset.z);
+                            xPos = ((tData.heightmapScale.x * (float)x) + worldPosition.x - noiseOffset.x);
+                            yPos = ((tData.heightmapScale.z * (float)y) + worldPosition.z - noiseOffset.z);
 
                             if (!Mathf.Approximately(warpFactor, 0))
                             {
@@ -568,8 +568,8 @@ public partial class LBLandscapeTerrain
             float pixelHeight = 0;
             float distPercent = 0;
             float noiseVal = 0;
-            float heightPreDistortion = 0;
-            float heightDstortedPreBlend = 0;
+            float heightDistortedPreBlend = 0;
+            float landformBlendAmount = 0;
             float modLandformPixelVal = 0;
 
             // Terrain rect
@@ -585,8 +585,8 @@ public partial class LBLandscapeTerrain
                 {
                     for (int x = 0; x < heightmapResolution; x++)
                     {
-                        xPos = (tData.heightmapScale.x * (float)x) + (float)worldPosition.x;
-                        yPos = (tData.heightmapScale.z * (float)y) + (float)worldPosition.z;
+                        xPos = (tData.heightmapScale.x * (float)x) + worldPosition.x;
+                        yPos = (tData.heightmapScale.z * (float)y) + worldPosition.z;
 
                         coords = new Vector2(xPos, yPos);
                         if (selectionRect.Contains(coords))
@@ -604,8 +604,8 @@ public partial class LBLandscapeTerrain
                             }
                         
                             // image coords                            
-                            xPos = (tData.heightmapScale.x * (float)x) + (float)worldPosition.x - selectionRect.xMin;
-                            yPos = (tData.heightmapScale.z * (float)y) + (float)worldPosition.z - selectionRect.yMin;
+                            xPos = (tData.heightmapScale.x * (float)x) + worldPosition.x - selectionRect.xMin;
+                            yPos = (tData.heightmapScale.z * (float)y) + worldPosition.z - selectionRect.yMin;
                             Vector2 imagePos = new Vector2(xPos / selectionRect.width * (image.width), yPos / selectionRect.height * (image.height));
                             int a = Mathf.Clamp(Mathf.RoundToInt(imagePos.x), 0, image.width - 1);
                             int b = Mathf.Clamp(Mathf.RoundToInt(imagePos.y), 0, image.height - 1);
@@ -666,20 +666,20 @@ public partial class LBLandscapeTerrain
                                             heightSum *= -1;
                                         }
 
-                                        heightPreDistortion = heightSum + lbModifierImage.heightOffset;
+                                        heightDistortedPreBlend = heightSum + lbModifierImage.heightOffset;
 
                                         modLandformPixelVal = lbModifierImage.ImageGrayscaleMinMax.x + (lbModifierImage.imageGrayscaleRange * lbModifierImage.blendRate);
 
                                         // blend the values
                                         if (pixelHeight <= modLandformPixelVal)
                                         {
-                                            heightDstortedPreBlend = ((pixelHeight - lbModifierImage.ImageGrayscaleMinMax.x) / (modLandformPixelVal - lbModifierImage.ImageGrayscaleMinMax.x));
-                                            heightSum = Mathf.Lerp(heights[y, x], heightPreDistortion, heightDstortedPreBlend);
+                                            landformBlendAmount = ((pixelHeight - lbModifierImage.ImageGrayscaleMinMax.x) / (modLandformPixelVal - lbModifierImage.ImageGrayscaleMinMax.x));
+                                            heightSum = Mathf.Lerp(heights[y, x], heightDistortedPreBlend, landformBlendAmount);
                                             heights[y, x] = Mathf.Clamp01(heightSum);
                                         }
                                         else
                                         {
-                                            heights[y, x] = Mathf.Clamp01(heightPreDistortion);
+                                            heights[y, x] = Mathf.Clamp01(heightDistortedPreBlend);
                                         }
                                     }
                                     else
