@@ -84,7 +84,7 @@ public partial class LBLandscapeTerrain
 					}
 				}
 
-                if (type == 20 && layer.lbPath != null && layer.detailSmoothRate >= 0.001f)
+                if (type == (int)LBLayer.LayerType.MapPath && layer.lbPath != null && layer.detailSmoothRate >= 0.001f)
                 {
                     tData = SmoothHeight(landscape, tData, terrainWorldPosition, terrainWorldRect,
                         layer.detailSmoothRate, SmoothingAlgorithm.LayerFilterMap, false, 1, null, layer.lbPath, layer);
@@ -256,9 +256,9 @@ public partial class LBLandscapeTerrain
                                     applySmoothToTerrain = false;
                                 } else
                                 {
-                                    xPercent = r / (float)(heightmapResolution - 1);
-                                    zPercent = c / (float)(heightmapResolution - 1);
-                                    mapPos = lbMap.GetMapPositionFromTerrainPosition(xPercent, zPercent, ltX, rbX, ltZ, rbZ);
+                                    zPercent = r / (float)(heightmapResolution - 1);
+                                    xPercent = c / (float)(heightmapResolution - 1);
+                                    mapPos = lbMap.GetMapPositionFromTerrainPosition(zPercent, xPercent, ltX, rbX, ltZ, rbZ);
 
                                     applySmoothToTerrain = lbMap.IsMapPixelMatchToMapColour(mapPos.x, mapPos.y, false, true);
                                 }
@@ -583,17 +583,17 @@ public partial class LBLandscapeTerrain
                                         cornerH = newH;
                                     }
 
-                                    nr = edges - 1 - c;
-                                    nc = r;
+                                    nc = edges - 1 - c;
+                                    nr = r;
 
                                     if (r > t1Res - edges && c == 0)
                                     {
-                                        terrain2_Heights[nc, nr] = cornerH;
+                                        terrain2_Heights[nr, nc] = cornerH;
                                     }
                                     else
                                     {
-                                        oldH = terrain2_Heights[nc, nr];
-                                        terrain2_Heights[nc, nr] = Mathf.Lerp(cornerH, oldH, c / (float)edges);
+                                        oldH = terrain2_Heights[nr, nc];
+                                        terrain2_Heights[nr, nc] = Mathf.Lerp(cornerH, oldH, c / (float)edges);
                                     }
                                 }
                             }
@@ -631,10 +631,10 @@ public partial class LBLandscapeTerrain
                                         cornerH = newH;
                                     }
 
-                                    nr = c;
-                                    nc = edges - 1 - r;
-                                    oldH = terrain2_Heights[nc, nr];
-                                    terrain2_Heights[nc, nr] = Mathf.Lerp(cornerH, oldH, r / (float)edges);
+                                    nc = c;
+                                    nr = edges - 1 - r;
+                                    oldH = terrain2_Heights[nr, nc];
+                                    terrain2_Heights[nr, nc] = Mathf.Lerp(cornerH, oldH, r / (float)edges);
                                 }
                             }
                         }

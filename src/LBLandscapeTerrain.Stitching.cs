@@ -36,10 +36,10 @@ public partial class LBLandscapeTerrain {
 		float[,] l1Heights;
 		float l1Height = 0.0f;
 		float l1EdgeHeight = 0.0f;
-		float height1t2WorldPosOffset = 0.0f; // terrain2 may be positioned higher than terrain 1 - so store this diff & apply it
+		float t1t2WorldPosHeightOffset = 0.0f; // terrain2 may be positioned higher than terrain 1 - so store this diff & apply it
 		
-		Vector3 terrain2WorldPos = Vector3.zero;
-		Vector3 terrain2WorldEdgePos = Vector3.zero;
+		Vector3 terrain1WorldPos = Vector3.zero;
+		Vector3 terrain1WorldEdgePos = Vector3.zero;
 		Vector3 l1TerrainWorldPosition = Vector3.zero;
 		Vector3 t2pos = Vector3.zero;
 		Vector3 l2TerrainWorldPos = Vector3.zero;
@@ -86,22 +86,22 @@ public partial class LBLandscapeTerrain {
 							l1Height = l1Heights[y,x];
 							
 							// t1 point
-							terrain2WorldPos.x = heightmapScale.x * x + terrain1Bounds.xMin; 
-							terrain2WorldPos.z = heightmapScale.z * y + terrain1Bounds.yMin;
-							terrain2WorldPos.y = heightmapScale.y * l1Height + terrain1.transform.position.y;
+							terrain1WorldPos.x = heightmapScale.x * x + terrain1Bounds.xMin; 
+							terrain1WorldPos.z = heightmapScale.z * y + terrain1Bounds.yMin;
+							terrain1WorldPos.y = heightmapScale.y * l1Height + terrain1.transform.position.y;
 							
 							if (x==0) {
 								l1EdgeHeight = l1Height;
 								// world pos of t1's edge
-								terrain2WorldEdgePos.x = terrain1Bounds.xMin;
-								terrain2WorldEdgePos.z = terrain2WorldPos.z;
-								terrain2WorldEdgePos.y = heightmapScale.y * l1EdgeHeight + terrain1.transform.position.y;
-								l1TerrainWorldPosition = new Vector3(terrain1Bounds.xMin,0,terrain2WorldPos.z); 
+								terrain1WorldEdgePos.x = terrain1Bounds.xMin;
+								terrain1WorldEdgePos.z = terrain1WorldPos.z;
+								terrain1WorldEdgePos.y = heightmapScale.y * l1EdgeHeight + terrain1.transform.position.y;
+								l1TerrainWorldPosition = new Vector3(terrain1Bounds.xMin,0,terrain1WorldPos.z); 
 							}
 							
 							offset = x; 
 							
-							t2pos = new Vector3(terrain1Bounds.xMin - (offset * heightmapScale.z),0,terrain2WorldPos.z);
+							t2pos = new Vector3(terrain1Bounds.xMin - (offset * heightmapScale.z),0,terrain1WorldPos.z);
 							
 							// test to see if the terrain2 point falls on any of the passed terrains.
 							coords.x = t2pos.x;
@@ -165,7 +165,7 @@ public partial class LBLandscapeTerrain {
 									l2Index = l2StitchIndex;
 								}
 								
-								height1t2WorldPosOffset = terrain1.transform.position.y - stitchToTerrains[l2StitchIndex].transform.position.y;
+								t1t2WorldPosHeightOffset = terrain1.transform.position.y - stitchToTerrains[l2StitchIndex].transform.position.y;
 								
 								if (y==0 || y==l1hRes-1) {
 									// If we're at the t1's corner then we must obtain the particular terrain2's resolution
@@ -177,7 +177,7 @@ public partial class LBLandscapeTerrain {
 									l2Bounds = Rect.MinMaxRect(l2TerrainWorldPos.x, l2TerrainWorldPos.z, l2TerrainWorldPos.x + l2WorldSize.x, l2TerrainWorldPos.z + l2WorldSize.z);
 								}
 								
-								StitchAdjustHeights(stitchToTerrains[l2StitchIndex].terrainData, y, x, l1EdgeHeight, offset, heightmapScale, l1Heights, l2Heights, l1Height, height1t2WorldPosOffset, t2pos, l1TerrainWorldPosition, StitchEdgeDistance, l2TerrainWorldPos, l2WorldSize, l2hRes, StitchLandscapeWeight);								
+								StitchAdjustHeights(stitchToTerrains[l2StitchIndex].terrainData, y, x, l1EdgeHeight, offset, heightmapScale, l1Heights, l2Heights, l1Height, t1t2WorldPosHeightOffset, t2pos, l1TerrainWorldPosition, StitchEdgeDistance, l2TerrainWorldPos, l2WorldSize, l2hRes, StitchLandscapeWeight);								
 								
 							}
 
@@ -190,22 +190,22 @@ public partial class LBLandscapeTerrain {
 							// define t1 point and world pos
 							l1Height = l1Heights[y,x];
 							
-							terrain2WorldPos.x = heightmapScale.x * x + terrain1Bounds.xMin;
-							terrain2WorldPos.z = heightmapScale.z * y + terrain1Bounds.yMin;
-							terrain2WorldPos.y = heightmapScale.y * l1Height + terrain1.transform.position.y;
+							terrain1WorldPos.x = heightmapScale.x * x + terrain1Bounds.xMin;
+							terrain1WorldPos.z = heightmapScale.z * y + terrain1Bounds.yMin;
+							terrain1WorldPos.y = heightmapScale.y * l1Height + terrain1.transform.position.y;
 							
 							if (x==l1hRes-1) {
 								l1EdgeHeight = l1Height;
 								// world pos of t1's edge
-								terrain2WorldEdgePos.x = terrain1Bounds.xMax;
-								terrain2WorldEdgePos.z = terrain2WorldPos.z;
-								terrain2WorldEdgePos.y = heightmapScale.y * l1EdgeHeight + terrain1.transform.position.y;
-								l1TerrainWorldPosition = new Vector3(terrain1Bounds.xMax,0,terrain2WorldPos.z); 
+								terrain1WorldEdgePos.x = terrain1Bounds.xMax;
+								terrain1WorldEdgePos.z = terrain1WorldPos.z;
+								terrain1WorldEdgePos.y = heightmapScale.y * l1EdgeHeight + terrain1.transform.position.y;
+								l1TerrainWorldPosition = new Vector3(terrain1Bounds.xMax,0,terrain1WorldPos.z); 
 							}
 							
 							offset = l1hRes-1 - x; 
 							
-							t2pos = new Vector3(terrain1Bounds.xMax + (offset * heightmapScale.z),0,terrain2WorldPos.z);
+							t2pos = new Vector3(terrain1Bounds.xMax + (offset * heightmapScale.z),0,terrain1WorldPos.z);
 
 							coords.x = t2pos.x;
 							coords.y = t2pos.z;
@@ -260,7 +260,7 @@ public partial class LBLandscapeTerrain {
 									l2Index = l2StitchIndex;
 								}
 								
-								height1t2WorldPosOffset = terrain1.transform.position.y - stitchToTerrains[l2StitchIndex].transform.position.y;
+								t1t2WorldPosHeightOffset = terrain1.transform.position.y - stitchToTerrains[l2StitchIndex].transform.position.y;
 								
 								if (y==0 || y==l1hRes-1) {
 									l2hRes = stitchToTerrains[l2StitchIndex].terrainData.heightmapResolution;
@@ -269,7 +269,7 @@ public partial class LBLandscapeTerrain {
 									l2Bounds = Rect.MinMaxRect(l2TerrainWorldPos.x, l2TerrainWorldPos.z, l2TerrainWorldPos.x + l2WorldSize.x, l2TerrainWorldPos.z + l2WorldSize.z);
 								}
 								
-								StitchAdjustHeights(stitchToTerrains[l2StitchIndex].terrainData, y, x, l1EdgeHeight, offset, heightmapScale, l1Heights, l2Heights, l1Height, height1t2WorldPosOffset, t2pos, l1TerrainWorldPosition, StitchEdgeDistance, l2TerrainWorldPos, l2WorldSize, l2hRes, StitchLandscapeWeight);								
+								StitchAdjustHeights(stitchToTerrains[l2StitchIndex].terrainData, y, x, l1EdgeHeight, offset, heightmapScale, l1Heights, l2Heights, l1Height, t1t2WorldPosHeightOffset, t2pos, l1TerrainWorldPosition, StitchEdgeDistance, l2TerrainWorldPos, l2WorldSize, l2hRes, StitchLandscapeWeight);								
 								
 							}
 
@@ -297,22 +297,22 @@ public partial class LBLandscapeTerrain {
 							
 							l1Height = l1Heights[y,x];
 							
-							terrain2WorldPos.x = heightmapScale.x * x + terrain1Bounds.xMin;
-							terrain2WorldPos.z = heightmapScale.z * y + terrain1Bounds.yMin;
-							terrain2WorldPos.y = heightmapScale.y * l1Height + terrain1.transform.position.y;
+							terrain1WorldPos.x = heightmapScale.x * x + terrain1Bounds.xMin;
+							terrain1WorldPos.z = heightmapScale.z * y + terrain1Bounds.yMin;
+							terrain1WorldPos.y = heightmapScale.y * l1Height + terrain1.transform.position.y;
 							
 							if (y==0) {
 								l1EdgeHeight = l1Height;
 								// world pos of t1's edge
-								terrain2WorldEdgePos.x = terrain2WorldPos.x;
-								terrain2WorldEdgePos.z = terrain1Bounds.yMin;
-								terrain2WorldEdgePos.y = heightmapScale.y * l1EdgeHeight + terrain1.transform.position.y;
-								l1TerrainWorldPosition = new Vector3(terrain2WorldPos.x,0,terrain1Bounds.yMin); 
+								terrain1WorldEdgePos.x = terrain1WorldPos.x;
+								terrain1WorldEdgePos.z = terrain1Bounds.yMin;
+								terrain1WorldEdgePos.y = heightmapScale.y * l1EdgeHeight + terrain1.transform.position.y;
+								l1TerrainWorldPosition = new Vector3(terrain1WorldPos.x,0,terrain1Bounds.yMin); 
 							}
 							
 							offset = y; 
 							
-							t2pos = new Vector3(terrain2WorldPos.x,0,terrain1Bounds.yMin - (offset * heightmapScale.x));
+							t2pos = new Vector3(terrain1WorldPos.x,0,terrain1Bounds.yMin - (offset * heightmapScale.x));
 							
 							// test to see if the terrain2 point falls on any of the passed terrains.
 							coords.x = t2pos.x;
@@ -368,7 +368,7 @@ public partial class LBLandscapeTerrain {
 									l2Index = l2StitchIndex;
 								}
 								
-								height1t2WorldPosOffset = terrain1.transform.position.y - stitchToTerrains[l2StitchIndex].transform.position.y;
+								t1t2WorldPosHeightOffset = terrain1.transform.position.y - stitchToTerrains[l2StitchIndex].transform.position.y;
 								
 								if (x==0 || x==l1hRes-1) {
 									l2hRes = stitchToTerrains[l2StitchIndex].terrainData.heightmapResolution;
@@ -377,7 +377,7 @@ public partial class LBLandscapeTerrain {
 									l2Bounds = Rect.MinMaxRect(l2TerrainWorldPos.x, l2TerrainWorldPos.z, l2TerrainWorldPos.x + l2WorldSize.x, l2TerrainWorldPos.z + l2WorldSize.z);
 								}
 								
-								StitchAdjustHeights(stitchToTerrains[l2StitchIndex].terrainData, y, x, l1EdgeHeight, offset, heightmapScale, l1Heights, l2Heights, l1Height, height1t2WorldPosOffset, t2pos, l1TerrainWorldPosition, StitchEdgeDistance, l2TerrainWorldPos, l2WorldSize, l2hRes, StitchLandscapeWeight);								
+								StitchAdjustHeights(stitchToTerrains[l2StitchIndex].terrainData, y, x, l1EdgeHeight, offset, heightmapScale, l1Heights, l2Heights, l1Height, t1t2WorldPosHeightOffset, t2pos, l1TerrainWorldPosition, StitchEdgeDistance, l2TerrainWorldPos, l2WorldSize, l2hRes, StitchLandscapeWeight);								
 								
 							}
 
@@ -389,22 +389,22 @@ public partial class LBLandscapeTerrain {
 							
 							l1Height = l1Heights[y,x];
 							
-							terrain2WorldPos.x = heightmapScale.x * x + terrain1Bounds.xMin;
-							terrain2WorldPos.z = heightmapScale.z * y + terrain1Bounds.yMin;
-							terrain2WorldPos.y = heightmapScale.y * l1Height + terrain1.transform.position.y;
+							terrain1WorldPos.x = heightmapScale.x * x + terrain1Bounds.xMin;
+							terrain1WorldPos.z = heightmapScale.z * y + terrain1Bounds.yMin;
+							terrain1WorldPos.y = heightmapScale.y * l1Height + terrain1.transform.position.y;
 
 							if (y==l1hRes-1) {
 								l1EdgeHeight = l1Height;
 								// world pos of t1's edge
-								terrain2WorldEdgePos.x = terrain2WorldPos.x;
-								terrain2WorldEdgePos.z = terrain1Bounds.yMax;
-								terrain2WorldEdgePos.y = heightmapScale.y * l1EdgeHeight + terrain1.transform.position.y;
-								l1TerrainWorldPosition = new Vector3(terrain2WorldPos.x,0,terrain1Bounds.yMax); 
+								terrain1WorldEdgePos.x = terrain1WorldPos.x;
+								terrain1WorldEdgePos.z = terrain1Bounds.yMax;
+								terrain1WorldEdgePos.y = heightmapScale.y * l1EdgeHeight + terrain1.transform.position.y;
+								l1TerrainWorldPosition = new Vector3(terrain1WorldPos.x,0,terrain1Bounds.yMax); 
 							}
 							
 							offset = l1hRes-1 - y; 
 							
-							t2pos = new Vector3(terrain2WorldPos.x,0,terrain1Bounds.yMax + (offset * heightmapScale.x));
+							t2pos = new Vector3(terrain1WorldPos.x,0,terrain1Bounds.yMax + (offset * heightmapScale.x));
 							
 							// test to see if the terrain2 point falls on any of the passed terrains.
 							coords.x = t2pos.x;
@@ -460,7 +460,7 @@ public partial class LBLandscapeTerrain {
 									l2Index = l2StitchIndex;
 								}
 								
-								height1t2WorldPosOffset = terrain1.transform.position.y - stitchToTerrains[l2StitchIndex].transform.position.y;
+								t1t2WorldPosHeightOffset = terrain1.transform.position.y - stitchToTerrains[l2StitchIndex].transform.position.y;
 								
 								if (x==0 || x==l1hRes-1) {
 									l2hRes = stitchToTerrains[l2StitchIndex].terrainData.heightmapResolution;
@@ -469,7 +469,7 @@ public partial class LBLandscapeTerrain {
 									l2Bounds = Rect.MinMaxRect(l2TerrainWorldPos.x, l2TerrainWorldPos.z, l2TerrainWorldPos.x + l2WorldSize.x, l2TerrainWorldPos.z + l2WorldSize.z);
 								}
 								
-								StitchAdjustHeights(stitchToTerrains[l2StitchIndex].terrainData, y, x, l1EdgeHeight, offset, heightmapScale, l1Heights, l2Heights, l1Height, height1t2WorldPosOffset, t2pos, l1TerrainWorldPosition, StitchEdgeDistance, l2TerrainWorldPos, l2WorldSize, l2hRes, StitchLandscapeWeight);
+								StitchAdjustHeights(stitchToTerrains[l2StitchIndex].terrainData, y, x, l1EdgeHeight, offset, heightmapScale, l1Heights, l2Heights, l1Height, t1t2WorldPosHeightOffset, t2pos, l1TerrainWorldPosition, StitchEdgeDistance, l2TerrainWorldPos, l2WorldSize, l2hRes, StitchLandscapeWeight);
 								
 							}
 						}
@@ -582,14 +582,14 @@ public partial class LBLandscapeTerrain {
 	}
 	
 	
-	private static void StitchAdjustHeights(TerrainData h1tdata, int t1Z, int t1X, float t1EdgeHeight, int t1EdgeOffset, 
+	private static void StitchAdjustHeights(TerrainData t2Data, int t1Z, int t1X, float t1EdgeHeight, int t1EdgeOffset, 
 	Vector3 t1HeightmapScale, float[,] t1HeightMap, float[,] t2HeightMap, float t1Height, float t1t2WorldPosHeightOffset, Vector3 t2WorldPos, 
 		Vector3 t2WorldEdgePos, int edgeWidth, Vector3 l2TerrainWorldPosition, Vector3 l2TerrainSize, int t2HeightmapResolution,
 		float StitchLandscapeWeight) {
 		
-		float t1EdgeValue = 0.0f;
+		float t2Height = 0.0f;
 		float t2EdgeValue = 0.0f;
-		float t2Value = 0.0f;
+		float blendedEdgeHeight = 0.0f;
 		float d1 = 0.0f;
 
 		float t2ValueZ = 0.0f;
@@ -610,26 +610,26 @@ public partial class LBLandscapeTerrain {
 		t2X = Mathf.RoundToInt(t2ValueX * (t2HeightmapResolution-1));
 		t2Z = Mathf.RoundToInt(t2ValueZ * (t2HeightmapResolution-1));
 
-		t1EdgeValue = h1tdata.GetInterpolatedHeight(t2ValueX, t2ValueZ) / l2TerrainSize.y;
-		t2EdgeValue = h1tdata.GetInterpolatedHeight(t2EdgeValueX, t2EdgeValueZ) / l2TerrainSize.y;
+		t2Height = t2Data.GetInterpolatedHeight(t2ValueX, t2ValueZ) / l2TerrainSize.y;
+		t2EdgeValue = t2Data.GetInterpolatedHeight(t2EdgeValueX, t2EdgeValueZ) / l2TerrainSize.y;
 		
-		float P = t1t2WorldPosHeightOffset / t1HeightmapScale.y;
-		t1EdgeValue = Mathf.Clamp01(t1EdgeValue - P);
-		t2EdgeValue = Mathf.Clamp01(t2EdgeValue - P);
+		float normalisedHeightOffset = t1t2WorldPosHeightOffset / t1HeightmapScale.y;
+		t2Height = Mathf.Clamp01(t2Height - normalisedHeightOffset);
+		t2EdgeValue = Mathf.Clamp01(t2EdgeValue - normalisedHeightOffset);
 		
-		t2Value = Mathf.Lerp(t1EdgeHeight, t2EdgeValue, StitchLandscapeWeight);
+		blendedEdgeHeight = Mathf.Lerp(t1EdgeHeight, t2EdgeValue, StitchLandscapeWeight);
 		
-		float w = ((float)t1EdgeOffset/(float)edgeWidth);
+		float w = ((float)t1EdgeOffset/edgeWidth);
 		
 		w = (w * (w - 2.0f) + 1.0f);
 		
-		d1 = Mathf.Lerp(t1Height, t2Value, w);
+		d1 = Mathf.Lerp(t1Height, blendedEdgeHeight, w);
 		
-		float d2 = Mathf.Lerp(t1EdgeValue, t2Value, w);
+		float d2 = Mathf.Lerp(t2Height, blendedEdgeHeight, w);
 		
 		t1HeightMap[t1Z, t1X] = d1;
 		
-		t2HeightMap[t2Z, t2X] = Mathf.Clamp01(d2 + P);
+		t2HeightMap[t2Z, t2X] = Mathf.Clamp01(d2 + normalisedHeightOffset);
 
 	}
 	
