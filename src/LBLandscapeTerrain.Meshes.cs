@@ -40,8 +40,8 @@ public partial class LBLandscapeTerrain
 			
 			float dx, dz;
 
-			Vector3 terrainPosition = Vector3.zero;
-			Vector3 posAfter;
+			Vector3 terrainNormal = Vector3.zero;
+			Vector3 lookDirection;
 			Vector3 treePosition;
 
 			float textureAlpha = 0f;
@@ -54,9 +54,9 @@ public partial class LBLandscapeTerrain
 			float mapZMin = (worldPosition.z - landscapePosition.z) / landscapeSize.y;
 			float mapZMax = mapZMin + tData.size.z / landscapeSize.y;
 
-			bool isAnyMapUsingTexture = false;
+			bool isAnyMeshUsingTexture = false;
 			bool isAnyMeshUsingArea = false;
-			bool isAnyMeshUsingProximity;
+			bool isMeshUsingProximity;
 
 			bool isFlattenTerrain;
 			Rect flattenArea;
@@ -82,7 +82,7 @@ public partial class LBLandscapeTerrain
 				LBTerrainMeshController terrainMeshController = meshController.AddComponent<LBTerrainMeshController>();
 				terrainMeshController.Initialise();
 				
-				if ((object)lbTerrainMeshInstanceList == null)
+				if (lbTerrainMeshInstanceList == null)
 				{
 					lbTerrainMeshInstanceList = new List<LBTerrainMeshInstance>();
 				}
@@ -105,15 +105,15 @@ public partial class LBLandscapeTerrain
 				}
 				
 				// Check to see if any filters in any meshes are using texture interface
-				isAnyMapUsingTexture = false;
+				isAnyMeshUsingTexture = false;
 
 				foreach (LBLandscapeMesh lm in landscapeMeshList)
 				{
 					if (lm != null && !lm.isDisabled)
 					{
-						isAnyMapUsingTexture = LBFilter.Contains(lm.filterList, LBFilter.FilterType.Texture);
+						isAnyMeshUsingTexture = LBFilter.Contains(lm.filterList, LBFilter.FilterType.Texture);
 
-						if (isAnyMapUsingTexture)
+						if (isAnyMeshUsingTexture)
 						{
 							break;
 						}
@@ -123,7 +123,7 @@ public partial class LBLandscapeTerrain
 				List<LBTerrainTexture> landscapeTextures = null;
 				float[,,] alphamaps = new float[1,1,1];
 				
-				if (isAnyMapUsingTexture)
+				if (isAnyMeshUsingTexture)
 				{
 					landscapeTextures = LBTerrainTexture.ToLBTerrainTextureList(tData.splatPrototypes);
 					alphamaps = tData.GetAlphamaps(0, 0, tData.alphamapWidth, tData.alphamapHeight);
@@ -225,9 +225,9 @@ public partial class LBLandscapeTerrain
 
 
 					// Proximity Similarity Cache
-					isAnyMeshUsingProximity = LBFilter.Contains(landscapeMeshList[i].filterList, LBFilter.FilterType.Proximity);
+					isMeshUsingProximity = LBFilter.Contains(landscapeMeshList[i].filterList, LBFilter.FilterType.Proximity);
 
-					if (isAnyMeshUsingProximity)
+					if (isMeshUsingProximity)
 					{
 						if (landscapeMeshList[i].filterList != null)
 						{
@@ -249,14 +249,14 @@ public partial class LBLandscapeTerrain
 					int numMeshesInThisType = Mathf.RoundToInt(terrainAcreage * landscapeMeshList[i].maxMeshes);
 					int numMeshesInThisTypeCounter = 0;
 					
-					int l = numMeshesInThisType;
+					int maxIterations = numMeshesInThisType;
 					
 					if (meshPlacementSpeed == LBLandscapeMesh.MeshPlacementSpeed.BestPlacement)
 					{
-						l *= 8;
+						maxIterations *= 8;
 					}
 					
-					for (j = 0; j < l && numMeshesInThisTypeCounter < numMeshesInThisType; j++)				
+					for (j = 0; j < maxIterations && numMeshesInThisTypeCounter < numMeshesInThisType; j++)				
 					{
 						// Get a random point on terrain
 						randOffset = new Vector3(Random.value, 0f, Random.value); // In tile space				
@@ -377,9 +377,9 @@ public partial class LBLandscapeTerrain
 							float rTile = landscapeMeshList[i].noiseTileSize;							
 							coords.x = randOffsetTerrain.x + landscapeMeshList[i].noiseOffset;
 							coords.y = randOffsetTerrain.y + landscapeMeshList[i].noiseOffset;										                   
-							float total = Mathf.Abs(LBNoise.PerlinFractalNoise(coords.x / rTile, coords.y / rTile, 5) - 0.5f) * 4f;
+							float noiseValue = Mathf.Abs(LBNoise.PerlinFractalNoise(coords.x / rTile, coords.y / rTile, 5) - 0.5f) * 4f;
 							
-							if (total < 1.0f - landscapeMeshList[i].meshPlacementCutoff)
+							if (noiseValue < 1.0f - landscapeMeshList[i].meshPlacementCutoff)
 							{
 								createMesh = false;
 							}
@@ -399,9 +399,9 @@ public partial class LBLandscapeTerrain
 								{
 									if (lbFilter.filterType == LBFilter.FilterType.Area)
 									{
-										Rect worldSapceRect = lbFilter.GetWorldSpaceAreaRect(landscapePosition);
+										Rect worldSpaceRect = lbFilter.GetWorldSpaceAreaRect(landscapePosition);
 										
-										if (randOffsetTerrain.x >= worldSapceRect.xMin && randOffsetTerrain.x <= worldSapceRect.xMax && randOffsetTerrain.y >= worldSapceRect.yMin && randOffsetTerrain.y <= worldSapceRect.yMax)
+										if (randOffsetTerrain.x >= worldSpaceRect.xMin && randOffsetTerrain.x <= worldSpaceRect.xMax && randOffsetTerrain.y >= worldSpaceRect.yMin && randOffsetTerrain.y <= worldSpaceRect.yMax)
 										{
 											isActiveInFilter = true;
 										}
@@ -461,7 +461,7 @@ public partial class LBLandscapeTerrain
 						}
 
 						// Check texture proportions
-						if (createMesh && isAnyMapUsingTexture && landscapeMeshList[i].filterList != null)
+						if (createMesh && isAnyMeshUsingTexture && landscapeMeshList[i].filterList != null)
 						{
 							foreach (LBFilter lbFilter in landscapeMeshList[i].filterList)
 							{
@@ -501,19 +501,19 @@ public partial class LBLandscapeTerrain
 							// Do alignment stuff here
 							if (landscapeMeshList[i].isTerrainAligned)
 							{
-								terrainPosition = tData.GetInterpolatedNormal(randOffset.x, randOffset.z);
+								terrainNormal = tData.GetInterpolatedNormal(randOffset.x, randOffset.z);
 
 								if (landscapeMeshList[i].randomiseYRotation)
 								{
 									randOffsetMesh = Random.insideUnitCircle.normalized;
-									posAfter = Vector3.ProjectOnPlane(new Vector3(randOffsetMesh.x, 0f, randOffsetMesh.y), terrainPosition);
+									lookDirection = Vector3.ProjectOnPlane(new Vector3(randOffsetMesh.x, 0f, randOffsetMesh.y), terrainNormal);
 								}
 								else
 								{
-									posAfter = Vector3.ProjectOnPlane(Quaternion.Euler(0f, landscapeMeshList[i].fixedYRotation, 0f) * Vector3.forward, terrainPosition);
+									lookDirection = Vector3.ProjectOnPlane(Quaternion.Euler(0f, landscapeMeshList[i].fixedYRotation, 0f) * Vector3.forward, terrainNormal);
 								}
 
-								meshRotation.SetLookRotation(posAfter, terrainPosition);
+								meshRotation.SetLookRotation(lookDirection, terrainNormal);
 								meshRotation *= Quaternion.Euler(landscapeMeshList[i].XRotation, 0f, landscapeMeshList[i].ZRotation);
 							}
 							else
@@ -553,7 +553,7 @@ public partial class LBLandscapeTerrain
 
 						
 						// Check proximity to other objects
-						if (createMesh && isAnyMeshUsingProximity)
+						if (createMesh && isMeshUsingProximity)
 						{
 							if (landscapeMeshList[i].filterList != null)
 							{
@@ -600,7 +600,7 @@ public partial class LBLandscapeTerrain
 								{
 									cluster.PopulateCluster(meshPosition, area, landscapeMeshList[i].minScale, landscapeMeshList[i].maxScale, landscapeMeshList[i].clusterDensity, landscapeMeshList[i].clusterResolution);
 										
-									if ((object)cluster.positionList != null && (object)cluster.scaleList != null)
+									if (cluster.positionList != null && cluster.scaleList != null)
 									{
 										isPositionListValid = (cluster.positionList.Count == cluster.scaleList.Count);
 									}
@@ -625,19 +625,19 @@ public partial class LBLandscapeTerrain
 													clusterPositionV2.x = (cluster.positionList[k].x - worldPosition.x) / width;
 													clusterPositionV2.y = (cluster.positionList[k].z - worldPosition.z) / length;
 													
-													terrainPosition = tData.GetInterpolatedNormal(clusterPositionV2.x, clusterPositionV2.y);
+													terrainNormal = tData.GetInterpolatedNormal(clusterPositionV2.x, clusterPositionV2.y);
 													
 													if (landscapeMeshList[i].randomiseYRotation)
 													{
 														randOffsetMesh = Random.insideUnitCircle.normalized;
-														posAfter = Vector3.ProjectOnPlane(new Vector3(randOffsetMesh.x, 0f, randOffsetMesh.y), terrainPosition);
+														lookDirection = Vector3.ProjectOnPlane(new Vector3(randOffsetMesh.x, 0f, randOffsetMesh.y), terrainNormal);
 													}
 													else
 													{
-														posAfter = Vector3.ProjectOnPlane(Quaternion.Euler(0f, landscapeMeshList[i].fixedYRotation, 0f) * Vector3.forward, terrainPosition);
+														lookDirection = Vector3.ProjectOnPlane(Quaternion.Euler(0f, landscapeMeshList[i].fixedYRotation, 0f) * Vector3.forward, terrainNormal);
 													}
 													
-													meshRotation.SetLookRotation(posAfter, terrainPosition);
+													meshRotation.SetLookRotation(lookDirection, terrainNormal);
 													meshRotation *= Quaternion.Euler(landscapeMeshList[i].XRotation, 0f, landscapeMeshList[i].ZRotation);
 												}
 												else
@@ -800,19 +800,19 @@ public partial class LBLandscapeTerrain
 												clusterPositionV2.x = (cluster.positionList[k].x - worldPosition.x) / width;
 												clusterPositionV2.y = (cluster.positionList[k].z - worldPosition.z) / length;
 												
-												terrainPosition = tData.GetInterpolatedNormal(clusterPositionV2.x, clusterPositionV2.y);
+												terrainNormal = tData.GetInterpolatedNormal(clusterPositionV2.x, clusterPositionV2.y);
 												
 												if (landscapeMeshList[i].randomiseYRotation)
 												{
 													randOffsetMesh = Random.insideUnitCircle.normalized;
-													posAfter = Vector3.ProjectOnPlane(new Vector3(randOffsetMesh.x, 0f, randOffsetMesh.y), terrainPosition);
+													lookDirection = Vector3.ProjectOnPlane(new Vector3(randOffsetMesh.x, 0f, randOffsetMesh.y), terrainNormal);
 												}
 												else
 												{
-													posAfter = Vector3.ProjectOnPlane(Quaternion.Euler(0f, landscapeMeshList[i].fixedYRotation, 0f) * Vector3.forward, terrainPosition);
+													lookDirection = Vector3.ProjectOnPlane(Quaternion.Euler(0f, landscapeMeshList[i].fixedYRotation, 0f) * Vector3.forward, terrainNormal);
 												}
 												
-												meshRotation.SetLookRotation(posAfter, terrainPosition);
+												meshRotation.SetLookRotation(lookDirection, terrainNormal);
 												meshRotation *= Quaternion.Euler(landscapeMeshList[i].XRotation, 0f, landscapeMeshList[i].ZRotation);
 											}
 											else
@@ -919,7 +919,7 @@ public partial class LBLandscapeTerrain
 												{
 													for (int y = detailYPos; y < detailYPos + detailPatchSize; y++)
 													{
-														circDist = Vector2.Distance(new Vector2((float)x, (float)y), circCentre);
+														circDist = Vector2.Distance(new Vector2(x, y), circCentre);
 														
 														if (x >= 0 && x < detailWidth && y >= 0 && y < detailWidth && circDist < circRadius)
 														{
@@ -950,7 +950,7 @@ public partial class LBLandscapeTerrain
 									{
 										for (int y = detailYPos; y < detailYPos + detailPatchSize; y++)
 										{
-											circDist = Vector2.Distance(new Vector2((float)x, (float)y), circCentre);
+											circDist = Vector2.Distance(new Vector2(x, y), circCentre);
 											
 											if (x >= 0 && x < detailWidth && y >= 0 && y < detailWidth && circDist < circRadius)
 											{
@@ -974,7 +974,7 @@ public partial class LBLandscapeTerrain
 					prefabGameObject = null;
 				
 					// Proximity Similarity Cache
-					if (isAnyMeshUsingProximity)
+					if (isMeshUsingProximity)
 					{
 						if (landscapeMeshList[i].filterList != null)
 						{
@@ -997,7 +997,7 @@ public partial class LBLandscapeTerrain
 					tData.SetDetailLayer(0, 0, d, detailList[d]);
 				}
 				
-				if ((object)lbTerrainMeshInstanceList != null)
+				if (lbTerrainMeshInstanceList != null)
 				{
 					lbTerrainMeshInstanceList.Clear();
 				}

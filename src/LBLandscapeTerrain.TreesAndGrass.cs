@@ -41,8 +41,8 @@ public partial class LBLandscapeTerrain
 			Vector3 offset = Vector3.zero;
 			float noiseTileSize = 0f;
 			float noiseTileSample = 0f;
-			float minCaveHeight = 0f;
-			float maxCaveHeight = 0f;
+			float scaleMinHeight = 0f;
+			float scaleMaxHeight = 0f;
 			Vector2 worldPosition2D = Vector2.zero;
 			bool createTreeCheck = true;
 			bool checkIfInside = false;
@@ -91,11 +91,11 @@ public partial class LBLandscapeTerrain
 
 
 					bool[] treeHavePlacementFilter = new bool[lbTerrainTreeList.Count];
-					for (int detailIndex = 0; detailIndex < lbTerrainTreeList.Count; detailIndex++) {         // Go through each tree...
-						LBTerrainTree terrainTree = lbTerrainTreeList [detailIndex];
+					for (int treeIndex = 0; treeIndex < lbTerrainTreeList.Count; treeIndex++) {         // Go through each tree...
+						LBTerrainTree terrainTree = lbTerrainTreeList [treeIndex];
 						if (terrainTree != null) {
-							treeHavePlacementFilter [detailIndex] = LBFilter.Contains (terrainTree.filterList, LBFilter.FilterType.Area);
-							if (treeHavePlacementFilter [detailIndex])
+							treeHavePlacementFilter [treeIndex] = LBFilter.Contains (terrainTree.filterList, LBFilter.FilterType.Area);
+							if (treeHavePlacementFilter [treeIndex])
 								continue;
 						}
 					}
@@ -147,15 +147,15 @@ public partial class LBLandscapeTerrain
 					bool remainingTrees = true;
 					while (remainingTrees) {
 						remainingTrees = false;
-						for (int detailIndex = 0; detailIndex < lbTerrainTreeList.Count; detailIndex++) {	// Go through each tree prototype, making sure equal densities are populated...
-							if (countList [detailIndex] >= maxTrees [detailIndex] || iterations [detailIndex] >= maxIterations [detailIndex])
+						for (int treeIndex = 0; treeIndex < lbTerrainTreeList.Count; treeIndex++) {	// Go through each tree prototype, making sure equal densities are populated...
+							if (countList [treeIndex] >= maxTrees [treeIndex] || iterations [treeIndex] >= maxIterations [treeIndex])
 								continue;
 
-							iterations [detailIndex]++;
+							iterations [treeIndex]++;
 							remainingTrees = true;
 
 							TreeInstance treeInstance = new TreeInstance ();
-							treeInstance.prototypeIndex = detailIndex;
+							treeInstance.prototypeIndex = treeIndex;
 
 							offset = new Vector3(Random.value, 0, Random.value);
 							offset.y = tData.GetInterpolatedHeight(offset.x, offset.z) / height;
@@ -163,28 +163,28 @@ public partial class LBLandscapeTerrain
 							angle = tData.GetSteepness(offset.x, offset.z);
 
 							createTree = false;
-							float offsetY = (lbTerrainTreeList [detailIndex].offsetY) / height;
+							float offsetY = (lbTerrainTreeList [treeIndex].offsetY) / height;
 
-							if (lbTerrainTreeList [detailIndex].treePlacingMode == LBTerrainTree.TreePlacingMode.Height)			// If the detail is populated by height, then...
-								createTree = (offset.y >= lbTerrainTreeList [detailIndex].minHeight) && (offset.y <= lbTerrainTreeList [detailIndex].maxHeight);
-							else if (lbTerrainTreeList [detailIndex].treePlacingMode == LBTerrainTree.TreePlacingMode.Inclination)		// ...if it is instead populated by incline, then...
-								createTree = (angle >= lbTerrainTreeList [detailIndex].minInclination) && (angle <= lbTerrainTreeList [detailIndex].maxInclination);
-							else if (lbTerrainTreeList [detailIndex].treePlacingMode == LBTerrainTree.TreePlacingMode.HeightAndInclination) // ...if it is populated by height AND incline, then...
-								createTree = (offset.y >= lbTerrainTreeList [detailIndex].minHeight) && (offset.y <= lbTerrainTreeList [detailIndex].maxHeight) && (angle >= lbTerrainTreeList [detailIndex].minInclination) && (angle <= lbTerrainTreeList [detailIndex].maxInclination);
-							else if (lbTerrainTreeList [detailIndex].treePlacingMode == LBTerrainTree.TreePlacingMode.ConstantInfluence) // ...if it is instead populated by a constant value...
+							if (lbTerrainTreeList [treeIndex].treePlacingMode == LBTerrainTree.TreePlacingMode.Height)			// If the detail is populated by height, then...
+								createTree = (offset.y >= lbTerrainTreeList [treeIndex].minHeight) && (offset.y <= lbTerrainTreeList [treeIndex].maxHeight);
+							else if (lbTerrainTreeList [treeIndex].treePlacingMode == LBTerrainTree.TreePlacingMode.Inclination)		// ...if it is instead populated by incline, then...
+								createTree = (angle >= lbTerrainTreeList [treeIndex].minInclination) && (angle <= lbTerrainTreeList [treeIndex].maxInclination);
+							else if (lbTerrainTreeList [treeIndex].treePlacingMode == LBTerrainTree.TreePlacingMode.HeightAndInclination) // ...if it is populated by height AND incline, then...
+								createTree = (offset.y >= lbTerrainTreeList [treeIndex].minHeight) && (offset.y <= lbTerrainTreeList [treeIndex].maxHeight) && (angle >= lbTerrainTreeList [treeIndex].minInclination) && (angle <= lbTerrainTreeList [treeIndex].maxInclination);
+							else if (lbTerrainTreeList [treeIndex].treePlacingMode == LBTerrainTree.TreePlacingMode.ConstantInfluence) // ...if it is instead populated by a constant value...
 								createTree = true;
-							else if ((lbTerrainTreeList [detailIndex].treePlacingMode == LBTerrainTree.TreePlacingMode.Map || lbTerrainTreeList[detailIndex].treePlacingMode == LBTerrainTree.TreePlacingMode.HeightInclinationMap) && lbTerrainTreeList [detailIndex].map != null) { // ...if it is instead populated by a map...
-								createTree = lbTerrainTreeList [detailIndex].treePlacingMode == LBTerrainTree.TreePlacingMode.Map ? true : (offset.y >= lbTerrainTreeList [detailIndex].minHeight) && (offset.y <= lbTerrainTreeList [detailIndex].maxHeight) && (angle >= lbTerrainTreeList [detailIndex].minInclination) && (angle <= lbTerrainTreeList [detailIndex].maxInclination);
+							else if ((lbTerrainTreeList [treeIndex].treePlacingMode == LBTerrainTree.TreePlacingMode.Map || lbTerrainTreeList[treeIndex].treePlacingMode == LBTerrainTree.TreePlacingMode.HeightInclinationMap) && lbTerrainTreeList [treeIndex].map != null) { // ...if it is instead populated by a map...
+								createTree = lbTerrainTreeList [treeIndex].treePlacingMode == LBTerrainTree.TreePlacingMode.Map ? true : (offset.y >= lbTerrainTreeList [treeIndex].minHeight) && (offset.y <= lbTerrainTreeList [treeIndex].maxHeight) && (angle >= lbTerrainTreeList [treeIndex].minInclination) && (angle <= lbTerrainTreeList [treeIndex].maxInclination);
 								if (createTree) {
-									if (lbMapList.Count > detailIndex)
-										lbMap = lbMapList [detailIndex];
+									if (lbMapList.Count > treeIndex)
+										lbMap = lbMapList [treeIndex];
 									else
 										lbMap = null;
 
 									if (lbMap != null) {
 										mapPoint = lbMap.GetMapPositionFromTerrainPosition (offset.z, offset.x, terrainMinX, terrainMaxX, terrainMinZ, terrainMaxZ);
 
-										if (lbTerrainTreeList [detailIndex].mapIsPath) {
+										if (lbTerrainTreeList [treeIndex].mapIsPath) {
 											pixelColourVarNormalised = lbMap.GetPixelColourVariationNormalised (mapPoint.x, mapPoint.y, Color.clear);
 											if (pixelColourVarNormalised == 1f) {
 												if (lbMap.inverse)
@@ -211,23 +211,23 @@ public partial class LBLandscapeTerrain
 								createTree = false;												// ...else if the detail map is also null, then don't create a detail.
 
 
-							if (createTree && lbTerrainTreeList [detailIndex].useNoise) {
-								noiseTileSize = lbTerrainTreeList [detailIndex].noiseTileSize;
-								coords.x = worldPosition.x + terrainTileSize.x * offset.x + lbTerrainTreeList [detailIndex].noiseOffset;
-								coords.y = worldPosition.z + terrainTileSize.y * offset.z + lbTerrainTreeList [detailIndex].noiseOffset;
+							if (createTree && lbTerrainTreeList [treeIndex].useNoise) {
+								noiseTileSize = lbTerrainTreeList [treeIndex].noiseTileSize;
+								coords.x = worldPosition.x + terrainTileSize.x * offset.x + lbTerrainTreeList [treeIndex].noiseOffset;
+								coords.y = worldPosition.z + terrainTileSize.y * offset.z + lbTerrainTreeList [treeIndex].noiseOffset;
 								noiseTileSample = Mathf.Abs (LBNoise.PerlinFractalNoise (coords.x / noiseTileSize, coords.y / noiseTileSize, 5) - 0.5f) * 4f;
 
-								if (noiseTileSample < (1f - lbTerrainTreeList [detailIndex].treePlacementCutoff))
+								if (noiseTileSample < (1f - lbTerrainTreeList [treeIndex].treePlacementCutoff))
 									createTree = false;
 							}
 
-							if (createTree && treeHavePlacementFilter[detailIndex] && lbTerrainTreeList [detailIndex].filterList != null) {		// If the tree has an area placement filter...
-								if (lbTerrainTreeList [detailIndex].filterList.Count > 0)
+							if (createTree && treeHavePlacementFilter[treeIndex] && lbTerrainTreeList [treeIndex].filterList != null) {		// If the tree has an area placement filter...
+								if (lbTerrainTreeList [treeIndex].filterList.Count > 0)
 									createTreeCheck = false;
 								else
 									createTreeCheck = true;
 
-								foreach (LBFilter filter in lbTerrainTreeList[detailIndex].filterList) {			// ...go through each filter...
+								foreach (LBFilter filter in lbTerrainTreeList[treeIndex].filterList) {			// ...go through each filter...
 									if (filter != null) {
 										if (filter.filterType == LBFilter.FilterType.Area) {
 											worldPosition2D.x = offset.x * terrainTileSize.x + worldPosition.x;
@@ -241,7 +241,7 @@ public partial class LBLandscapeTerrain
 
 											if (filter.filterMode == LBFilter.FilterMode.AND) {
 												if (checkIfInside) {
-													if (filter == lbTerrainTreeList [detailIndex].filterList.Find (f => f != null && f.filterType == LBFilter.FilterType.Area))
+													if (filter == lbTerrainTreeList [treeIndex].filterList.Find (f => f != null && f.filterType == LBFilter.FilterType.Area))
 														createTreeCheck = true;
 													else if (!createTreeCheck)
 													// It is not the first allowed area filter and not in any other allowed area, so don't populate, as it will be cut off
@@ -267,14 +267,14 @@ public partial class LBLandscapeTerrain
 							}
 
 							if (createTree) {
-								thisTreeProximitySquared = treeProximity[detailIndex];
+								thisTreeProximitySquared = treeProximity[treeIndex];
 								if (lbTerrainTreeInstanceList.FindIndex (t => ((offset.x - t.position.x) * (offset.x - t.position.x) + (offset.z - t.position.z) * (offset.z - t.position.z)) < (t.minProximityNormalisedSquared > thisTreeProximitySquared ? t.minProximityNormalisedSquared : thisTreeProximitySquared)) >= 0)
 									createTree = false;
 							}
 
 							// FILTERS
-							if (createTree && anyTreeHaveTexFilter && lbTerrainTreeList [detailIndex].filterList != null) {
-								foreach (LBFilter filter in lbTerrainTreeList[detailIndex].filterList) {			// ...go through each filter...
+							if (createTree && anyTreeHaveTexFilter && lbTerrainTreeList [treeIndex].filterList != null) {
+								foreach (LBFilter filter in lbTerrainTreeList[treeIndex].filterList) {			// ...go through each filter...
 									if (filter != null) {
 										if (filter.filterType == LBFilter.FilterType.Texture) {			// If this filter is a texture filter...
 											if (filter.terrainTexture != null && filter.terrainTexture.texture != null) {
@@ -308,30 +308,30 @@ public partial class LBLandscapeTerrain
 								treeInstance.color = Color.Lerp(Color.white, Color.green, Random.Range(0f, 0.2f));
 								treeInstance.lightmapColor = Color.white;
 
-								if (lbTerrainTreeList [detailIndex].treeScalingMode == LBTerrainTree.TreeScalingMode.Constant) {
-									treeInstance.heightScale = Random.Range (lbTerrainTreeList[detailIndex].minScale, lbTerrainTreeList [detailIndex].maxScale);
-									if (lbTerrainTreeList [detailIndex].lockWidthToHeight)
+								if (lbTerrainTreeList [treeIndex].treeScalingMode == LBTerrainTree.TreeScalingMode.Constant) {
+									treeInstance.heightScale = Random.Range (lbTerrainTreeList[treeIndex].minScale, lbTerrainTreeList [treeIndex].maxScale);
+									if (lbTerrainTreeList [treeIndex].lockWidthToHeight)
 										treeInstance.widthScale = treeInstance.heightScale;
 									else
-										treeInstance.widthScale = Random.Range (lbTerrainTreeList [detailIndex].minScale, lbTerrainTreeList [detailIndex].maxScale);
-								} else if (lbTerrainTreeList [detailIndex].treeScalingMode == LBTerrainTree.TreeScalingMode.ScaleByTerrainHeight) {    
-									minCaveHeight = 0f;
-									maxCaveHeight = 1f;
-									if (lbTerrainTreeList [detailIndex].treePlacingMode == LBTerrainTree.TreePlacingMode.Height
-									   || lbTerrainTreeList [detailIndex].treePlacingMode == LBTerrainTree.TreePlacingMode.HeightAndInclination 
-									   || lbTerrainTreeList [detailIndex].treePlacingMode == LBTerrainTree.TreePlacingMode.HeightInclinationMap) {
-										minCaveHeight = lbTerrainTreeList [detailIndex].minHeight;
-										maxCaveHeight = lbTerrainTreeList [detailIndex].maxHeight;
+										treeInstance.widthScale = Random.Range (lbTerrainTreeList [treeIndex].minScale, lbTerrainTreeList [treeIndex].maxScale);
+								} else if (lbTerrainTreeList [treeIndex].treeScalingMode == LBTerrainTree.TreeScalingMode.ScaleByTerrainHeight) {    
+									scaleMinHeight = 0f;
+									scaleMaxHeight = 1f;
+									if (lbTerrainTreeList [treeIndex].treePlacingMode == LBTerrainTree.TreePlacingMode.Height
+									   || lbTerrainTreeList [treeIndex].treePlacingMode == LBTerrainTree.TreePlacingMode.HeightAndInclination 
+									   || lbTerrainTreeList [treeIndex].treePlacingMode == LBTerrainTree.TreePlacingMode.HeightInclinationMap) {
+										scaleMinHeight = lbTerrainTreeList [treeIndex].minHeight;
+										scaleMaxHeight = lbTerrainTreeList [treeIndex].maxHeight;
 									}
-									treeInstance.heightScale = Mathf.Lerp (lbTerrainTreeList[detailIndex].minScale, lbTerrainTreeList [detailIndex].maxScale, Mathf.InverseLerp (minCaveHeight, maxCaveHeight, offset.y));
+									treeInstance.heightScale = Mathf.Lerp (lbTerrainTreeList[treeIndex].minScale, lbTerrainTreeList [treeIndex].maxScale, Mathf.InverseLerp (scaleMinHeight, scaleMaxHeight, offset.y));
 									treeInstance.widthScale = treeInstance.heightScale;
 								}
 
 								treeInstance.rotation = Random.Range (0f, 2f * Mathf.PI);
 								treeInstanceList.Add (treeInstance);
 
-								countList [detailIndex] += 1;
-								lbTerrainTreeInstanceList.Add(new LBTerrainTreeInstance (offset, lbTerrainTreeList [detailIndex].minProximity, treeProximity[detailIndex]));
+								countList [treeIndex] += 1;
+								lbTerrainTreeInstanceList.Add(new LBTerrainTreeInstance (offset, lbTerrainTreeList [treeIndex].minProximity, treeProximity[treeIndex]));
 								// CREATE TREE END
 							}	  
 						}
@@ -387,7 +387,7 @@ public partial class LBLandscapeTerrain
 			float sides = tData.size.x;
 			float terrainHeight = tData.size.y;
 			Vector2 worldPosition2D = Vector2.zero;
-			bool createTreeCheck = true;
+			bool createGrassCheck = true;
 			bool checkIfInside = false;
 			LBMapPoint mapPoint;
 			LBMap lbMap;
@@ -472,7 +472,7 @@ public partial class LBLandscapeTerrain
 					if (minIncline == 0)
 						minIncline = -1f;
 
-					int min = lbTerrainGrass.density * densityMultiplier;
+					int maxDensity = lbTerrainGrass.density * densityMultiplier;
 
 					LBTerrainGrass.GrassPlacingMode grassPlacingMode = lbTerrainGrass.grassPlacingMode;	// Detail populating mode - height, inclination, or both
 
@@ -584,9 +584,9 @@ public partial class LBLandscapeTerrain
 
 							if (detailFactor > 0.01f && grassHavePlacementFilter [detailIndex] && lbTerrainGrass.filterList != null) {		// If the detail has an area placement filter...
 								if (lbTerrainGrass.filterList.Count > 0)
-									createTreeCheck = false;
+									createGrassCheck = false;
 								else
-									createTreeCheck = true;
+									createGrassCheck = true;
 
 								foreach (LBFilter filter in lbTerrainGrass.filterList) {			// ...go through each filter...
 									if (filter != null && !lbTerrainGrass.isDisabled) {
@@ -603,32 +603,32 @@ public partial class LBLandscapeTerrain
 											if (filter.filterMode == LBFilter.FilterMode.AND) {
 												if (checkIfInside) {
 													if (filter == lbTerrainGrass.filterList.Find (f => f != null && f.filterType == LBFilter.FilterType.Area))
-														createTreeCheck = true;
-													else if (!createTreeCheck)
+														createGrassCheck = true;
+													else if (!createGrassCheck)
 													// It is not the first allowed area filter and not in any other allowed area, so don't populate, as it will be cut off
 														break;
 												} else {
-													createTreeCheck = false;
+													createGrassCheck = false;
 													break;    // It is not the first allowed area filter, it is outside this other allowed area, so it needs to be removed...
 												}
 											} else if (checkIfInside && filter.filterMode == LBFilter.FilterMode.OR)
 											// If there's another allowed area that it IS within contained within, then populate it...
-												createTreeCheck = true;
+												createGrassCheck = true;
 											else if (filter.filterMode == LBFilter.FilterMode.NOT) {                  // If this is a disallowed area, then...
 												if (checkIfInside) {                                                // If it is within this disallowed area, then...
-													createTreeCheck = false;                                                     // Don't populate it.
+													createGrassCheck = false;                                                    // Don't populate it.
 													break;
 												} else                                                              // Else, if it is NOT within this disallowed area, then...
-													createTreeCheck = true;                                                      // DO populate it.
+													createGrassCheck = true;                                                     // DO populate it.
 											}
 										}
 									}
 								}
-								if (!createTreeCheck)
+								if (!createGrassCheck)
 									detailFactor = 0f;
 							}
 
-							details [j, i] = Mathf.RoundToInt (Random.Range (0, min + 1) * detailFactor);
+							details [j, i] = Mathf.RoundToInt (Random.Range (0, maxDensity + 1) * detailFactor);
 						}
 					}
 					tData.SetDetailLayer (0, 0, detailIndex, details);
