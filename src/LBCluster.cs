@@ -32,13 +32,13 @@ public class LBCluster
     	}
     	
     	Vector3 origin = new Vector3(position.x - boundary.width / 2, position.y, position.z - boundary.height / 2);
-	    float rnd = Random.Range(0f, (float)boundary.width);
+	    float rnd = Random.Range(0f, boundary.width);
 		Vector2 perlinCoord = Vector2.zero;
 		float freq = boundary.width / 5;
 	    
 	    int rezint = Mathf.FloorToInt(resolution * 1000);
-		int maxX = Mathf.FloorToInt((float)boundary.width * 1000);
-		int maxY = Mathf.FloorToInt((float)boundary.height * 1000);
+		int maxX = Mathf.FloorToInt(boundary.width * 1000);
+		int maxY = Mathf.FloorToInt(boundary.height * 1000);
 		float tmpx = 0;
 		float tmpy = 0;
 	    for (int x = 0; x < maxX; x += rezint)

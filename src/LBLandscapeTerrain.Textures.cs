@@ -21,7 +21,6 @@ public partial class LBLandscapeTerrain
         {
             float noiseScale;
             float noiseValue = 0.0f;
-            float normNoiseValue = 0.0f;
             Vector2 worldPos = Vector2.zero;
 
             List<LBTerrainTexture> textureList = new List<LBTerrainTexture>(terrainTexturesList);
@@ -136,10 +135,10 @@ public partial class LBLandscapeTerrain
                 // blend weights and rule arrays for each texture layer
 
                 blendWeights = new float[texLayerCount];
-                ruleArray1 = LBTerrainTexture.GetMinHeightsArray(textureList);
-                ruleArray2 = LBTerrainTexture.GetMaxHeightsArray(textureList, terrainHeight);
-                ruleArray3 = LBTerrainTexture.GetMinInclinationArray(textureList);
-                ruleArray4 = LBTerrainTexture.GetMaxInclinationArray(textureList);
+                minHeightsArray = LBTerrainTexture.GetMinHeightsArray(textureList);
+                maxHeightsArray = LBTerrainTexture.GetMaxHeightsArray(textureList, terrainHeight);
+                minInclinationArray = LBTerrainTexture.GetMinInclinationArray(textureList);
+                maxInclinationArray = LBTerrainTexture.GetMaxInclinationArray(textureList);
 
                 AnimationCurve filterCurve = LBCurve.SetCurveFromPreset(LBCurve.FilterCurvePreset.WideRange);
 
@@ -167,17 +166,17 @@ public partial class LBLandscapeTerrain
                             if (textureList[tex].texturingMode == LBTerrainTexture.TexturingMode.Height)
                             {
                                 // normalise height between the min and max heights of the current texture rule
-                                blendWeights[tex] = filterCurve.Evaluate(Mathf.InverseLerp(ruleArray1[tex], ruleArray2[tex], height/terrainHeight));
+                                blendWeights[tex] = filterCurve.Evaluate(Mathf.InverseLerp(minHeightsArray[tex], maxHeightsArray[tex], height/terrainHeight));
                             }
                             // inclination type
                             else if (textureList[tex].texturingMode == LBTerrainTexture.TexturingMode.Inclination)
                             {
-                                blendWeights[tex] = filterCurve.Evaluate(Mathf.InverseLerp(ruleArray3[tex], ruleArray4[tex], angle));
+                                blendWeights[tex] = filterCurve.Evaluate(Mathf.InverseLerp(minInclinationArray[tex], maxInclinationArray[tex], angle));
                             }
                             // height and inclination type
                             else if (textureList[tex].texturingMode == LBTerrainTexture.TexturingMode.HeightAndInclination)
                             {
-                                blendWeights[tex] = filterCurve.Evaluate(Mathf.InverseLerp(ruleArray1[tex], ruleArray2[tex], height/terrainHeight)) * filterCurve.Evaluate(Mathf.InverseLerp(ruleArray3[tex], ruleArray4[tex], angle));
+                                blendWeights[tex] = filterCurve.Evaluate(Mathf.InverseLerp(minHeightsArray[tex], maxHeightsArray[tex], height/terrainHeight)) * filterCurve.Evaluate(Mathf.InverseLerp(minInclinationArray[tex], maxInclinationArray[tex], angle));
                             }
                             // constant influence - everywhere!
                             else if (textureList[tex].texturingMode == LBTerrainTexture.TexturingMode.ConstantInfluence)
@@ -305,7 +304,7 @@ public partial class LBLandscapeTerrain
                                     // apply the height and inclination rules if HeightInclinationMap type
                                     if (textureList[tex].texturingMode == LBTerrainTexture.TexturingMode.HeightInclinationMap)
                                     {
-                                        blendWeights[tex] *= filterCurve.Evaluate(Mathf.InverseLerp(ruleArray1[tex], ruleArray2[tex], height/terrainHeight)) * filterCurve.Evaluate(Mathf.InverseLerp(ruleArray3[tex], ruleArray4[tex], angle));
+                                        blendWeights[tex] *= filterCurve.Evaluate(Mathf.InverseLerp(minHeightsArray[tex], maxHeightsArray[tex], height/terrainHeight)) * filterCurve.Evaluate(Mathf.InverseLerp(minInclinationArray[tex], maxInclinationArray[tex], angle));
                                     }
                                 }
                                 else

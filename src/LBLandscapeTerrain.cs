@@ -41,10 +41,10 @@ public partial class LBLandscapeTerrain
     static float sedimentEroded;
     static float maxSediment;
     static float sedimentDeposited;
-    static float[] ruleArray1;
-    static float[] ruleArray2;
-    static float[] ruleArray3;
-    static float[] ruleArray4;
+    static float[] minHeightsArray;
+    static float[] maxHeightsArray;
+    static float[] minInclinationArray;
+    static float[] maxInclinationArray;
     static float[] blendWeights;
     static float normFactor;
     static float detailFactor;
